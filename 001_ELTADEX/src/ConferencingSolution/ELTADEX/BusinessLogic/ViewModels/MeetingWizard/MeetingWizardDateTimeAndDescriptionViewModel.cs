@@ -1,0 +1,42 @@
+using System;
+using Akavache;
+using ReactiveUI;
+
+namespace ELTADEX.Views
+{
+	public class MeetingWizardDateTimeAndDescriptionViewModel : ReactiveObject
+	{
+		public MeetingWizardDateTimeAndDescriptionViewModel()
+		{
+			if (MeetingDate == DateTime.MinValue)
+			{
+				MeetingDate = DateTime.Today;
+				var t = DateTime.Now;
+				t = t.AddHours(2);
+				MeetingTime = t.TimeOfDay;
+			}
+
+			SaveConferenceDateTimeAndDescription = ReactiveCommand.CreateFromObservable(() =>
+				BlobCache.UserAccount.InsertObject(
+					ELTADEX.Concrete.Constants.MeetingDetailsKey,
+					new Concrete.MeetingInvitation
+					{
+						MeetingDescription = MeetingDescription,
+						MeetingDate = MeetingDate,
+						MeetingTime = MeetingTime
+					}));
+		}
+
+		/// <summary>
+		/// Saves the date, time and description of the conference.
+		/// </summary>
+		/// <value>The save conference details.</value>
+		public ReactiveCommand<System.Reactive.Unit, System.Reactive.Unit> SaveConferenceDateTimeAndDescription { get; set; }
+
+		public string MeetingDescription { get; set; }
+
+		public DateTime MeetingDate { get; set; }
+
+		public TimeSpan MeetingTime { get; set; }
+	}
+}

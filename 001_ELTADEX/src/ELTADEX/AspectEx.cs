@@ -1,0 +1,11 @@
+namespace ELTADEX
+{
+    public enum AspectEx
+    {
+        AspectFit,
+        AspectFill,
+        Fill,
+        Uniform,
+        None,
+    }
+}

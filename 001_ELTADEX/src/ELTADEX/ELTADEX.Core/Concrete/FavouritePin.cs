@@ -1,0 +1,7 @@
+namespace ELTADEX.Concrete
+{
+    public class FavouritePin
+    {
+        public string UserPin { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace ELTADEX.Concrete
+{
+    public class MeetingAttendee
+    {
+        public string Destination { get; set; }
+        public string Name { get; set; }
+    }
+}

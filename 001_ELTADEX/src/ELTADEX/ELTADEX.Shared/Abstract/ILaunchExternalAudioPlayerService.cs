@@ -1,0 +1,7 @@
+namespace ELTADEX.Abstract
+{
+    public interface ILaunchExternalAudioPlayerService
+    {
+        void LaunchExternalAudioPlayer(string fileToLaunch);
+    }
+}

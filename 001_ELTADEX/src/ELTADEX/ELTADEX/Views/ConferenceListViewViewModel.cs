@@ -1,0 +1,336 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reactive;
+using System.Reactive.Disposables;
+using System.Reactive.Linq;
+using System.Reactive.Subjects;
+using System.Threading.Tasks;
+using Akavache;
+using ELTADEX.Abstract;
+using ELTADEX.Concrete;
+using ELTADEX.Shared.DTOs;
+using Humanizer;
+using PCLStorage;
+using Plugin.Calendars;
+using ReactiveUI;
+using ReactiveUI.Fody.Helpers;
+using ReactiveUI.Legacy;
+using Xamarin.Forms;
+using MeetingAttendee = ELTADEX.Concrete.MeetingAttendee;
+
+namespace ELTADEX.Views
+{
+    public class ConferenceListViewViewModel : ReactiveObject, ISupportsActivation
+    {
+        private readonly ObservableAsPropertyHelper<string> _selectedMeetingRecordingFileName;
+        public IObservable<bool> IsInternetConnectivityAvailable { get; }
+
+        private readonly App _app;
+
+        private readonly Grouping<string, Meeting> _scheduledMeetingsGrouping;
+        private readonly Grouping<string, Meeting> _unscheduledMeetingsGrouping;
+        private string RecordingsPath;
+        public IObservable<Unit> AppearingStream { get; set; }
+        public Interaction<Unit, string> RequestConferenceMeetingInteraction { get; set; }
+        public Interaction<Unit, string> RequestConferenceRecordingActionInteraction { get; set; }
+        public ReactiveCommand<HttpContent, string> SaveDownloadedHttpContentToDisk { get; set; }
+
+        public string SelectedMeetingRecordingFullFilePath => _selectedMeetingRecordingFileName.Value;
+
+        [Reactive]
+        public string FileForPlaybackFilePath { get; set; }
+
+        public ReactiveCommand<Unit, HttpContent> DownloadConferenceRecording { get; set; }
+        public ReactiveCommand<Unit, string> RequestConferenceDownloadAction { get; set; }
+        public UserSettings UserSettings { get; set; }
+
+        public ReactiveCommand<Unit, List<MeetingDto>> FetchAllMeetingsFromApi { get; set; }
+
+        [Reactive]
+        public bool SmsInviteHasBeenSent { get; set; }
+        public ReactiveCommand<Unit, bool> CancelConferenceSms { get; set; }
+
+        public ReactiveCommand<Unit, HttpResponseMessage> CancelConferenceApi { get; set; }
+
+        public ReactiveCommand<Unit, string> RequestMeetingRescheduleAction { get; set; }
+
+        public ReactiveList<Grouping<string, Meeting>> ConferencesGroupedByScheduledAndNotScheduled { get; set; }
+
+        [Reactive]
+        public Meeting SelectedMeeting { get; set; }
+
+        ViewModelActivator ISupportsActivation.Activator { get; }
+
+        public string GetCancelConferenceSmsMessage(string name, DateTime scheduledTime)
+        {
+            var day = scheduledTime.Day.Ordinalize() + " of " +
+                      scheduledTime.ToString("MMM");
+
+            var time = scheduledTime.ToString("HH:mm");
+
+            return $"The Conference call arranged by {name} at {time} on the {day} has been cancelled";
+        }
+
+        private void PopulateMeetingsList(IEnumerable<Meeting> meetings)
+        {
+            IList<Meeting> m = meetings as IList<Meeting> ?? meetings.ToList();
+
+            _scheduledMeetingsGrouping.Clear();
+
+            var schedulesMeetings = m
+                .Where(meeting => meeting.ScheduledDate.HasValue && !meeting.RecordingDate.HasValue).ToList();
+
+            if (schedulesMeetings.Any())
+            {
+                _scheduledMeetingsGrouping.AddRange(schedulesMeetings);
+            }
+            else
+            {
+                _scheduledMeetingsGrouping.Add(new Meeting
+                {
+                    ParticipantPin = "No scheduled Conference Calls",
+                    DisplayDate = "You can arrange a Conference Call from the Home Tab"
+                });
+            }
+
+            _unscheduledMeetingsGrouping.Clear();
+
+            var unscheduledMeetings = m.Except(schedulesMeetings).ToList();
+
+            if (unscheduledMeetings.Any())
+            {
+                _unscheduledMeetingsGrouping.AddRange(unscheduledMeetings);
+            }
+            else
+            {
+                _unscheduledMeetingsGrouping.Add(new Meeting
+                {
+                    ParticipantPin = "You have no Recordings.",
+                    DisplayDate = "Conference recordings will be made available here"
+                });
+            }
+        }
+
+        private IObservable<string> ShowConferenceMeetingActionSheetInteractionStream()
+        {
+            return RequestConferenceMeetingInteraction.Handle(Unit.Default);
+        }
+
+        private void ProcessMeetingActionSheetResponse(string a)
+        {
+            SelectedMeeting = null;
+        }
+
+        private IObservable<string> ShowConferenceRecordingActionSheetInteractionStream()
+        {
+            return RequestConferenceRecordingActionInteraction.Handle(Unit.Default);
+        }
+
+        private Task RemoveConferenceFromCalendar()
+        {
+            return Task.Run(
+                async () =>
+                {
+                    try
+                    {
+                        var calendars = await CrossCalendars.Current.GetCalendarsAsync();
+
+                        var eltadexCalendar = calendars.GetEltadexCalendar();
+
+                        var scheduledDateFrom = SelectedMeeting.ScheduledDate.Value;
+
+                        var fromDateTime = new DateTime(scheduledDateFrom.Year, scheduledDateFrom.Month,
+                            scheduledDateFrom.Day, scheduledDateFrom.Hour, scheduledDateFrom.Minute, 0);
+
+                        var toDateTime = fromDateTime.AddHours(1).AddMinutes(1);
+
+                        var events = await CrossCalendars.Current
+                            .GetEventsAsync(eltadexCalendar, fromDateTime, toDateTime);
+
+                        var cal = events.FirstOrDefault();
+
+                        if (cal != null)
+                        {
+                            await CrossCalendars.Current.DeleteEventAsync(calendars.GetEltadexCalendar(), cal);
+                        }
+                    }
+                    catch (Exception)
+                    {
+                        // ignored
+                    }
+                }
+            );
+        }
+
+        private void ClearSelectedMeeting(Unit a)
+        {
+            SelectedMeeting = null;
+        }
+
+        private void ClearSmssInvitesSentState(bool a)
+        {
+            SmsInviteHasBeenSent = false;
+        }
+
+        private string GetMeetingFullFilePath(Meeting meeting)
+        {
+            var basePath =
+                Path.Combine(FileSystem.Current.LocalStorage.Path, RecordingsPath);
+
+            var fileName = meeting == null
+                ? null
+                : Utils.SanitiseFileName($"{meeting.AdminPin}_{meeting.RecordingDate}.mp3");
+
+            return fileName == null ? null : Path.Combine(basePath, fileName);
+        }
+
+        private async Task<string> SaveHttpContentToDisk(HttpContent content)
+        {
+            IFolder recordingsFolder = FileSystem.Current.LocalStorage;
+            var basePath = Path.Combine(recordingsFolder.Path, RecordingsPath);
+
+
+            var folder = await recordingsFolder
+                .CreateFolderAsync(basePath,
+                    CreationCollisionOption.OpenIfExists);
+
+            var file = await folder.CreateFileAsync(SelectedMeetingRecordingFullFilePath,
+                CreationCollisionOption.ReplaceExisting);
+
+            using (Stream stream = await file.OpenAsync(PCLStorage.FileAccess.ReadAndWrite))
+            {
+                await content.CopyToAsync(stream);
+            }
+
+            return file.Path;
+        }
+
+        private void SetFileForPlaybackFilePath(string x)
+        {
+            FileForPlaybackFilePath = x;
+        }
+
+        private void ClearSelectedMeeting(HttpContent a)
+        {
+            SelectedMeeting = null;
+        }
+
+        private void ClearSelectedMeeting(string a)
+        {
+            SelectedMeeting = null;
+        }
+
+        private Task<bool> SendCancellationSms()
+        {
+            ISmsService service = DependencyService.Get<ISmsService>();
+
+            TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
+
+            var destinationsFromAttendeesName = Utils.GetDesintationPhoneNumbersFromAttendees(SelectedMeeting.Attendees);
+
+            if (destinationsFromAttendeesName == null || !destinationsFromAttendeesName.Any())
+            {
+                return Task.FromResult(true);
+            }
+
+            var destinations = destinationsFromAttendeesName;
+
+            service.SendSms(tcs, destinations,
+                GetCancelConferenceSmsMessage(UserSettings.FullName, SelectedMeeting.ScheduledDate.Value));
+
+            return tcs.Task;
+        }
+
+
+        private void SetSmsInviteHasBeenSent(bool success)
+        {
+            SmsInviteHasBeenSent = success;
+        }
+
+        private void UnSelectMeeting(bool a)
+        {
+            SelectedMeeting = null;
+        }
+
+        private bool IsMeetingOnCalendarRequested(string action)
+        {
+            if (action == "Cancel Conference")
+            {
+                return SelectedMeeting.iphone_conf_invites_id.HasValue;
+            }
+
+            return false;
+        }
+
+        private async void UpdateMeetingList(List<MeetingDto> meetingDtos)
+        {
+            await Task.Run(() =>
+            {
+                BlobCache.UserAccount.InvalidateAllObjects<Meeting>().Subscribe();
+
+                var dctionary = new Dictionary<string, Meeting>();
+
+                var meetingsToBind = new List<Meeting>();
+
+                foreach (MeetingDto dto in meetingDtos)
+                {
+                    var meeting = new Meeting();
+                    meeting.ScheduledDate = dto.ScheduledDate;
+                    meeting.RecordingDate = dto.RecordDate;
+                    meeting.RecordPath = dto.RecordPath;
+                    meeting.AdminPin = dto.AdminPin;
+                    meeting.ParticipantPin = dto.ParticipantPin;
+                    meeting.iphone_conf_invites_id = dto.iphone_conf_invites_id;
+                    meeting.Description = dto.Description;
+                    if (dto.Attendees != null && dto.Attendees.Any())
+                    {
+                        meeting.Attendees = dto.Attendees.Select(meetingAttendeeDto => new MeetingAttendee
+                        {
+                            Destination = meetingAttendeeDto.Destination,
+                            Name = meetingAttendeeDto.Name
+                        }).ToList();
+                    }
+
+                    meeting.DisplayDate = dto.RecordDate.HasValue
+                        ? dto.RecordDate.Value.ToString("dd MMMM yyyy HH:mm")
+                        : dto.ScheduledDate.Value.ToString("dd MMMM yyyy HH:mm");
+
+                    var key = dto.RecordDate.HasValue
+                        ? dto.RecordDate.ToString()
+                        : dto.ScheduledDate.ToString();
+
+                    if (!dctionary.ContainsKey(key))
+                    {
+                        meetingsToBind.Add(meeting);
+                        dctionary.Add(key, meeting);
+                    }
+                }
+
+                BlobCache.UserAccount
+                    .InsertAllObjects(dctionary)
+                    .Subscribe();
+
+                _app.AppStatus.NewConferenceListDataAvailable = false;
+
+                Device.BeginInvokeOnMainThread(() => { PopulateMeetingsList(meetingsToBind); });
+            });
+        }
+
+        private void SetUpViewModelPropertiesFromStorageAndSettings(CompositeDisposable disposable)
+        {
+            BlobCache.UserAccount.GetObject<UserSettings>(Constants.UserSettingsKey).Subscribe(
+                (settings) =>
+                {
+                    UserSettings = settings;
+                });
+        }
+
+        private void SetNewConferenceDataListAvailableFlag(CompositeDisposable disposable)
+        {
+            _app.AppStatus.NewConferenceListDataAvailable = true;
+        }
+    }
+}

@@ -1,0 +1,117 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Reactive;
+using System.Reactive.Linq;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using System.Reactive.Disposables;
+using ReactiveUI;
+using ELTADEX.Concrete;
+using System.Reactive.Subjects;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter;
+using Plugin.Connectivity;
+using Acr.UserDialogs;
+
+
+namespace ELTADEX.Views
+{
+    public class MainTabbedViewViewModel
+    {
+        public MainTabbedViewViewModel()
+        {
+
+        }
+    }
+
+    public class Meeting
+    {
+        public string ParticipantPin { get; set; }
+        public DateTime? ScheduledDate { get; set; }
+        public DateTime? RecordingDate { get; set; }
+        public string AdminPin { get; set; }
+        public List<MeetingAttendee> Attendees { get; set; }
+        public string RecordPath { get; set; }
+        public string DisplayDate { get; set; }
+        public int? iphone_conf_invites_id { get; set; }
+        public string Description { get; set; }
+        public string PinAndDescription => 
+            ParticipantPin + (Description.IsNullOrEmpty() ? string.Empty : " (" + Description + ")");
+    }
+
+
+
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class MeetingRescheduleNewDateTimeView : ContentPage, IViewFor<MeetingRescheduleNewDateTimeViewModel>, IActivatable
+    {
+        public App App { get; } = Application.Current as App;
+
+        public MeetingRescheduleNewDateTimeView()
+        {
+            InitializeComponent();
+        }
+
+        public MeetingRescheduleNewDateTimeView(Meeting meeting)
+        {
+            InitializeComponent();
+
+            var dialogs = UserDialogs.Instance;
+
+            ViewModel = new MeetingRescheduleNewDateTimeViewModel();
+            ViewModel.Meeting = meeting;
+
+            //set the safe date and time boundaries
+            MeetingDatePicker.MinimumDate = DateTime.Now;
+            MeetingTimePicker.Time = DateTime.Now.AddHours(2).TimeOfDay;
+
+            //bind to the initial default values of the pickers
+            ViewModel.SelectedDate = MeetingDatePicker.Date; 
+            ViewModel.SelectedTime = MeetingTimePicker.Time; 
+
+            //set up necessary bindings to update the view model
+            Observable.FromEventPattern<DateChangedEventArgs>(
+                    h => MeetingDatePicker.DateSelected += h,
+                    h => MeetingDatePicker.DateSelected -= h)
+                .Subscribe(_ =>
+            {
+                ViewModel.SelectedDate = MeetingDatePicker.Date;
+            });
+
+            Observable.FromEventPattern<PropertyChangedEventArgs>(MeetingTimePicker, nameof(MeetingTimePicker.PropertyChanged)).Subscribe(_ =>
+            {
+                ViewModel.SelectedTime = MeetingTimePicker.Time; 
+            });
+
+
+            //pop the view when reschedule has successfully been done
+            var rescheduleCalendarEntryCommmand = ViewModel.RescheduleCalendarEntry;
+            rescheduleCalendarEntryCommmand.Subscribe(_ =>
+            {
+                App.AppStatus.NewConferenceListDataAvailable = true;
+            });
+
+            rescheduleCalendarEntryCommmand.ObserveOn(RxApp.MainThreadScheduler).Subscribe(async _ =>
+            {
+                await DisplayAlert("Conference Rescheduled", "Your Conference has been rescheduled", "OK");
+                await Navigation.PopAsync();
+            });
+
+            //bind the button to the reschedule command
+            this.BindCommand(this.ViewModel, model => model.RescheduleConferenceSms,
+                page => page.RescheduleConferenceButton);
+
+
+
+        }
+
+
+        object IViewFor.ViewModel {
+            get => ViewModel;
+            set => ViewModel = (MeetingRescheduleNewDateTimeViewModel)value;
+        }
+        public MeetingRescheduleNewDateTimeViewModel ViewModel { get; set; }
+
+    }
+
+}

@@ -1,0 +1,8 @@
+namespace ELTADEX.Shared.DTOs
+{
+    public class IsValidConferenceLinkCodeRequestDto
+    {
+        public string EmailAddress { get; set; }
+        public string ValidationPin { get; set; }
+    }
+}

@@ -1,0 +1,28 @@
+using System;
+using Android.Runtime;
+using JNI = Android.Runtime.JNIEnv;
+using System.Reactive.Linq;
+namespace Android.Media.Audiofx
+{
+	/// <summary>
+	/// Events for Android.Media.Audiofx.Equalizer
+	/// </summary>
+	public partial class EqualizerEvents : AudioEffectEvents
+	{
+		Equalizer _this;
+
+		/// <summary>
+		/// Occurs when Parameter
+		/// </summary>
+		public IObservable<Equalizer.ParameterChangeEventArgs> Parameter
+		{
+			get
+			{
+				return Observable.FromEventPattern<EventHandler<Equalizer.ParameterChangeEventArgs>, Equalizer.ParameterChangeEventArgs>(
+					h => _this.Parameter += h,
+					h => _this.Parameter -= h
+				).Select(x => x.EventArgs);
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using Android.Runtime;
+using JNI = Android.Runtime.JNIEnv;
+using System.Reactive.Linq;
+namespace Android.Media.Audiofx
+{
+	/// <summary>
+	/// Events for Android.Media.Audiofx.PresetReverb
+	/// </summary>
+	public partial class PresetReverbEvents : AudioEffectEvents
+	{
+		PresetReverb _this;
+
+		/// <summary>
+		/// Occurs when Parameter
+		/// </summary>
+		public IObservable<PresetReverb.ParameterChangeEventArgs> Parameter
+		{
+			get
+			{
+				return Observable.FromEventPattern<EventHandler<PresetReverb.ParameterChangeEventArgs>, PresetReverb.ParameterChangeEventArgs>(
+					h => _this.Parameter += h,
+					h => _this.Parameter -= h
+				).Select(x => x.EventArgs);
+			}
+		}
+	}
+}

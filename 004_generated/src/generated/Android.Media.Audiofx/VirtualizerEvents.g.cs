@@ -1,0 +1,28 @@
+using System;
+using Android.Runtime;
+using JNI = Android.Runtime.JNIEnv;
+using System.Reactive.Linq;
+namespace Android.Media.Audiofx
+{
+	/// <summary>
+	/// Events for Android.Media.Audiofx.Virtualizer
+	/// </summary>
+	public partial class VirtualizerEvents : AudioEffectEvents
+	{
+		Virtualizer _this;
+
+		/// <summary>
+		/// Occurs when Parameter
+		/// </summary>
+		public IObservable<Virtualizer.ParameterChangeEventArgs> Parameter
+		{
+			get
+			{
+				return Observable.FromEventPattern<EventHandler<Virtualizer.ParameterChangeEventArgs>, Virtualizer.ParameterChangeEventArgs>(
+					h => _this.Parameter += h,
+					h => _this.Parameter -= h
+				).Select(x => x.EventArgs);
+			}
+		}
+	}
+}

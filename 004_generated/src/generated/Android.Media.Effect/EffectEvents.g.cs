@@ -1,0 +1,28 @@
+using System;
+using Android.Runtime;
+using JNI = Android.Runtime.JNIEnv;
+using System.Reactive.Linq;
+namespace Android.Media.Effect
+{
+	/// <summary>
+	/// Events for Android.Media.Effect.Effect
+	/// </summary>
+	public partial class EffectEvents
+	{
+		Effect _this;
+
+		/// <summary>
+		/// Occurs when Update
+		/// </summary>
+		public IObservable<EffectUpdateEventArgs> Update
+		{
+			get
+			{
+				return Observable.FromEventPattern<EventHandler<EffectUpdateEventArgs>, EffectUpdateEventArgs>(
+					h => _this.Update += h,
+					h => _this.Update -= h
+				).Select(x => x.EventArgs);
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using Android.Runtime;
+using JNI = Android.Runtime.JNIEnv;
+using System.Reactive.Linq;
+namespace Android.OS
+{
+	/// <summary>
+	/// Events for Android.OS.CancellationSignal
+	/// </summary>
+	public partial class CancellationSignalEvents
+	{
+		CancellationSignal _this;
+
+		/// <summary>
+		/// Occurs when Cancel Event
+		/// </summary>
+		public IObservable<EventArgs> CancelEvent
+		{
+			get
+			{
+				return Observable.FromEventPattern<EventHandler, EventArgs>(
+					h => _this.CancelEvent += h,
+					h => _this.CancelEvent -= h
+				).Select(x => x.EventArgs);
+			}
+		}
+	}
+}

@@ -1,0 +1,28 @@
+using System;
+using Android.Runtime;
+using JNI = Android.Runtime.JNIEnv;
+using System.Reactive.Linq;
+namespace Android.Renderscripts
+{
+	/// <summary>
+	/// Events for Android.Renderscripts.Allocation
+	/// </summary>
+	public partial class AllocationEvents
+	{
+		Allocation _this;
+
+		/// <summary>
+		/// Occurs when Buffer Available
+		/// </summary>
+		public IObservable<Allocation.BufferAvailableEventArgs> BufferAvailable
+		{
+			get
+			{
+				return Observable.FromEventPattern<EventHandler<Allocation.BufferAvailableEventArgs>, Allocation.BufferAvailableEventArgs>(
+					h => _this.BufferAvailable += h,
+					h => _this.BufferAvailable -= h
+				).Select(x => x.EventArgs);
+			}
+		}
+	}
+}
