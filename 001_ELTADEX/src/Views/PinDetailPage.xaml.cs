@@ -23,7 +23,7 @@ using Xamarin.Forms.Xaml;
 
 namespace ELTADEX.Views
 {
-    public class PinDetailViewModel : ReactiveObject, ISupportsActivation
+    public class PinDetailViewModel : ReactiveObject, IActivatableViewModel
     {
         private readonly ObservableAsPropertyHelper<string> _conferenceUseText;
 

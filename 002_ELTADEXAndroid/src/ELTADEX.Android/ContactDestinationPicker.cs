@@ -1,8 +1,6 @@
 using System.Collections.Generic;
 using ELTADEX.Droid;
 using ELTADEX.Concrete;
-using ELTADEX.Contracts.Concrete;
-using Android.Telephony;
 using Android.Database;
 using Android.Provider;
 using System;

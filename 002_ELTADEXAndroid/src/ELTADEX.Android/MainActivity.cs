@@ -17,13 +17,12 @@ using Android.Widget;
 using Acr.UserDialogs;
 using Plugin.CurrentActivity;
 using Plugin.Permissions;
-using Microsoft.AppCenter.Push;
 
 
 
 namespace ELTADEX.Droid
 {
-    [Activity(Label = "ELTADEX", Icon = "@drawable/homeicon", Theme = "@style/MainTheme", ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
+    [Activity(Label = "ELTADEX", Icon = "@drawable/homeicon", Theme = "@style/MainTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation)]
     public class MainActivity : global::Xamarin.Forms.Platform.Android.FormsAppCompatActivity
     {
         public SmsService SmsService { get; set; }

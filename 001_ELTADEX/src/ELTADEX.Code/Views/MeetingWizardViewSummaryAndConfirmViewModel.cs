@@ -15,7 +15,6 @@ namespace ELTADEX.Views
 	using Plugin.Calendars.Abstractions;
 	using ELTADEX.Concrete;
 	using ELTADEX.Abstract;
-	using ELTADEX.Localization;
 	using ELTADEX.Shared.DTOs;
 	using Humanizer;
 	using Akavache;

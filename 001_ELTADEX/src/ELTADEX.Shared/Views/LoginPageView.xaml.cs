@@ -12,7 +12,7 @@ using Xamarin.Forms.Xaml;
 namespace ELTADEX.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class LoginPageView : ContentPage, IViewFor<LoginPageViewModel>, IActivatable
+    public partial class LoginPageView : ContentPage, IViewFor<LoginPageViewModel>, IActivatableView
     {
         public AppStatus AppStatus { get; set; } = (App.Current as App).AppStatus;
 

@@ -4,7 +4,6 @@ using Acr.UserDialogs;
 
 using ELTADEX.Abstract;
 using ELTADEX.Concrete;
-using ELTADEX.ViewModels;
 using ELTADEX.Views.Controls;
 
 using Plugin.DeviceInfo;
@@ -28,7 +27,7 @@ using Xamarin.Forms.Xaml;
 namespace ELTADEX.Views
 {
     [XamlCompilation (XamlCompilationOptions.Compile)]
-    public partial class MeetingWizardChooseContactsView : ContentPage, IViewFor<MeetingWizardChooseContactsViewModel>, ReactiveUI.IActivatable
+    public partial class MeetingWizardChooseContactsView : ContentPage, IViewFor<MeetingWizardChooseContactsViewModel>, ReactiveUI.IActivatableView
     {
         public MeetingWizardChooseContactsView(MeetingInvitation meetingInvitation)
         {
@@ -42,7 +41,7 @@ namespace ELTADEX.Views
                 .Select(_ => Unit.Default);
 
 
-            this.ViewModel = new MeetingWizardChooseContactsViewModel(next: finish);
+            this.ViewModel = new MeetingWizardChooseContactsViewModel(userWantsToProgressClickStream: finish);
             this.ViewModel.MeetingInvitation = meetingInvitation;
                                 
             this.WhenAnyValue(view => view.ViewModel.CurrentContactToRequestDestination).Where(selection => selection != null)

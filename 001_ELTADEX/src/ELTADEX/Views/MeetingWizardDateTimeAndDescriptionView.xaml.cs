@@ -14,7 +14,7 @@ using Plugin.Permissions;
 namespace ELTADEX.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MeetingWizardDateTimeAndDescriptionView : ContentPage, IViewFor<MeetingWizardDateTimeAndDescriptionViewModel>, IActivatable
+    public partial class MeetingWizardDateTimeAndDescriptionView : ContentPage, IViewFor<MeetingWizardDateTimeAndDescriptionViewModel>, IActivatableView
     {
         private AppStatus appStatus = (Application.Current as App).AppStatus;
 

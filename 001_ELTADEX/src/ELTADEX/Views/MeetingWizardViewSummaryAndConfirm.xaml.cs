@@ -14,7 +14,7 @@ using ELTADEX.Views.Controls;
 namespace ELTADEX.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MeetingWizardViewSummaryAndConfirm : ContentPage, IViewFor<MeetingWizardViewSummaryAndConfirmViewModel>, IActivatable
+    public partial class MeetingWizardViewSummaryAndConfirm : ContentPage, IViewFor<MeetingWizardViewSummaryAndConfirmViewModel>, IActivatableView
     {
         public App App { get; } = Application.Current as App;
 

@@ -12,7 +12,7 @@ using ELTADEX.Concrete;
 namespace ELTADEX.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class SelectPinView : ContentPage, IViewFor<SelectPinViewModel>, IActivatable
+    public partial class SelectPinView : ContentPage, IViewFor<SelectPinViewModel>, IActivatableView
     {
         public SelectPinView(IList<ConferencePin> allPins, List<string> favouritePins)
         {

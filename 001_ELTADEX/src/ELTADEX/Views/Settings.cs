@@ -130,7 +130,7 @@ namespace ELTADEX.Views {
 
             var canRequestFreshPins = this.WhenAnyValue(
                 model => model.ValidatedPinCode,
-                (pinCode) => !string.IsNullOrEmpty(ValidatedPinCode));
+                (string pinCode) => !string.IsNullOrEmpty(ValidatedPinCode));
 
             RequestAllConferencePinsFromApi = ReactiveCommand.CreateFromTask(() => 
                 apiClient.GetConferencePins(ValidatedPinCode, UserSettings.EmailAddress), canRequestFreshPins);

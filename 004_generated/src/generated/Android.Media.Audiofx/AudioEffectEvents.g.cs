@@ -12,6 +12,15 @@ namespace Android.Media.Audiofx
 		AudioEffect _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="AudioEffectEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public AudioEffectEvents(AudioEffect This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Control Status
 		/// </summary>
 		public IObservable<AudioEffect.ControlStatusChangeEventArgs> ControlStatus

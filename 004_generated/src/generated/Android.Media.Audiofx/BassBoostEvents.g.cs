@@ -12,6 +12,15 @@ namespace Android.Media.Audiofx
 		BassBoost _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="BassBoostEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public BassBoostEvents(BassBoost This) : base(This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Parameter
 		/// </summary>
 		public IObservable<BassBoost.ParameterChangeEventArgs> Parameter

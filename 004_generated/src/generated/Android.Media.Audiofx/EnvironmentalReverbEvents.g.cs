@@ -12,6 +12,15 @@ namespace Android.Media.Audiofx
 		EnvironmentalReverb _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="EnvironmentalReverbEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public EnvironmentalReverbEvents(EnvironmentalReverb This) : base(This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Parameter
 		/// </summary>
 		public IObservable<EnvironmentalReverb.ParameterChangeEventArgs> Parameter

@@ -12,6 +12,15 @@ namespace Android.Media.Audiofx
 		Equalizer _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="EqualizerEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public EqualizerEvents(Equalizer This) : base(This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Parameter
 		/// </summary>
 		public IObservable<Equalizer.ParameterChangeEventArgs> Parameter

@@ -12,6 +12,15 @@ namespace Android.Media.Audiofx
 		PresetReverb _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="PresetReverbEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public PresetReverbEvents(PresetReverb This) : base(This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Parameter
 		/// </summary>
 		public IObservable<PresetReverb.ParameterChangeEventArgs> Parameter

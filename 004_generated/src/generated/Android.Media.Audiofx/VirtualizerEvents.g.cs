@@ -12,6 +12,15 @@ namespace Android.Media.Audiofx
 		Virtualizer _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="VirtualizerEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public VirtualizerEvents(Virtualizer This) : base(This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Parameter
 		/// </summary>
 		public IObservable<Virtualizer.ParameterChangeEventArgs> Parameter

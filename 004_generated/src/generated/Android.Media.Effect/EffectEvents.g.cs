@@ -12,6 +12,15 @@ namespace Android.Media.Effect
 		Effect _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="EffectEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public EffectEvents(Effect This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Update
 		/// </summary>
 		public IObservable<EffectUpdateEventArgs> Update

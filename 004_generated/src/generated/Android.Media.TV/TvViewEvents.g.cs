@@ -13,6 +13,15 @@ namespace Android.Media.TV
 		TvView _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="TvViewEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public TvViewEvents(TvView This) : base(This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Unhandled Input Event
 		/// </summary>
 		public IObservable<Android.Media.TV.TvView.UnhandledInputEventEventArgs> UnhandledInputEvent

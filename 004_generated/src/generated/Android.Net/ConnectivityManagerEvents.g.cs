@@ -12,6 +12,15 @@ namespace Android.Net
 		ConnectivityManager _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="ConnectivityManagerEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public ConnectivityManagerEvents(ConnectivityManager This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Default Network Active
 		/// </summary>
 		public IObservable<EventArgs> DefaultNetworkActive

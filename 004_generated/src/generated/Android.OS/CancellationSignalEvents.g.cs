@@ -12,6 +12,15 @@ namespace Android.OS
 		CancellationSignal _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="CancellationSignalEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public CancellationSignalEvents(CancellationSignal This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Cancel Event
 		/// </summary>
 		public IObservable<EventArgs> CancelEvent

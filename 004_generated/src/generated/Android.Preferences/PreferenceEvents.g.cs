@@ -12,6 +12,15 @@ namespace Android.Preferences
 		Preference _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="PreferenceEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public PreferenceEvents(Preference This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when PreferenceChange
 		/// </summary>
 		public IObservable<Preference.PreferenceChangeEventArgs> PreferenceChange

@@ -12,6 +12,15 @@ namespace Android.Renderscripts
 		Allocation _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="AllocationEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public AllocationEvents(Allocation This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Buffer Available
 		/// </summary>
 		public IObservable<Allocation.BufferAvailableEventArgs> BufferAvailable

@@ -12,6 +12,15 @@ namespace Android.Sax
 		Element _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="ElementEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public ElementEvents(Element This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when End Element
 		/// </summary>
 		public IObservable<EventArgs> EndElement

@@ -12,6 +12,15 @@ namespace Android.Speech
 		SpeechRecognizer _this;
 
 		/// <summary>
+		/// Initializes a new instance of the <see cref="SpeechRecognizerEvents"/> class.
+		/// </summary>
+		/// <param name="This">The object that has events.</param>
+		public SpeechRecognizerEvents(SpeechRecognizer This)
+		{
+			_this = This;
+		}
+
+		/// <summary>
 		/// Occurs when Beginning Of Speech
 		/// </summary>
 		public IObservable<EventArgs> BeginningOfSpeech

@@ -23,7 +23,7 @@ using MeetingAttendee = ELTADEX.Concrete.MeetingAttendee;
 
 namespace ELTADEX.Views
 {
-    public class ConferenceListViewViewModel : ReactiveObject, ISupportsActivation
+    public class ConferenceListViewViewModel : ReactiveObject, IActivatableViewModel
     {
         private readonly ObservableAsPropertyHelper<string> _selectedMeetingRecordingFileName;
         public IObservable<bool> IsInternetConnectivityAvailable { get; }
@@ -62,7 +62,103 @@ namespace ELTADEX.Views
         [Reactive]
         public Meeting SelectedMeeting { get; set; }
 
-        ViewModelActivator ISupportsActivation.Activator { get; }
+        ViewModelActivator IActivatableViewModel.Activator { get; } = new ViewModelActivator();
+
+        public ConferenceListViewViewModel(IObservable<Unit> appearingStream)
+        {
+            _app = Application.Current as App;
+            AppearingStream = appearingStream;
+            RecordingsPath = "Recordings";
+            RequestConferenceMeetingInteraction = new Interaction<Unit, string>();
+            RequestConferenceRecordingActionInteraction = new Interaction<Unit, string>();
+            IsInternetConnectivityAvailable = _app.AppStatus.NetworkConnectivityService.IsInternetConnectivityAvailable();
+            var apiClient = new EltadexApiClient();
+
+            _scheduledMeetingsGrouping = new Grouping<string, Meeting>("Scheduled Conferences");
+            _unscheduledMeetingsGrouping = new Grouping<string, Meeting>("Recordings");
+            ConferencesGroupedByScheduledAndNotScheduled = new ReactiveList<Grouping<string, Meeting>>();
+            ConferencesGroupedByScheduledAndNotScheduled.AddRange(new[] { _scheduledMeetingsGrouping, _unscheduledMeetingsGrouping });
+
+            // fetching the meetings of the stored pins
+            FetchAllMeetingsFromApi = ReactiveCommand.CreateFromTask(async () =>
+            {
+                var pins = await BlobCache.UserAccount.GetAllObjects<ConferencePin>();
+                return await apiClient.GetMeetings(pins.Select(pin => pin.AdminPin).ToList());
+            }, IsInternetConnectivityAvailable);
+            FetchAllMeetingsFromApi.Subscribe(UpdateMeetingList);
+
+            AppearingStream.InvokeCommand(FetchAllMeetingsFromApi);
+            _app.AppStatus.WhenAnyValue(status => status.NewConferenceListDataAvailable)
+                .Where(available => available)
+                .Select(_ => Unit.Default)
+                .InvokeCommand(FetchAllMeetingsFromApi);
+
+            var meetingSelected = this.WhenAnyValue(model => model.SelectedMeeting).Where(meeting => meeting != null);
+
+            // a scheduled meeting: cancel, reschedule or leave unchanged
+            RequestMeetingRescheduleAction = ReactiveCommand.CreateFromObservable(ShowConferenceMeetingActionSheetInteractionStream);
+            meetingSelected.Where(meeting => meeting.ScheduledDate.HasValue && !meeting.RecordingDate.HasValue)
+                .Select(_ => Unit.Default)
+                .InvokeCommand(RequestMeetingRescheduleAction);
+            RequestMeetingRescheduleAction.Where(action => action != "Reschedule Conference" && !IsMeetingOnCalendarRequested(action))
+                .Subscribe(ProcessMeetingActionSheetResponse);
+
+            CancelConferenceSms = ReactiveCommand.CreateFromTask(SendCancellationSms);
+            RequestMeetingRescheduleAction.Where(IsMeetingOnCalendarRequested)
+                .Select(_ => Unit.Default)
+                .InvokeCommand(CancelConferenceSms);
+            CancelConferenceSms.Where(sent => sent).Subscribe(SetSmsInviteHasBeenSent);
+            CancelConferenceSms.Where(sent => !sent).Subscribe(UnSelectMeeting);
+
+            CancelConferenceApi = ReactiveCommand.CreateFromTask(() =>
+                apiClient.CancelConference(UserSettings.EmailAddress, SelectedMeeting.AdminPin, SelectedMeeting.iphone_conf_invites_id.Value));
+            var smsInviteSent = this.WhenAnyValue(model => model.SmsInviteHasBeenSent).Where(sent => sent);
+            smsInviteSent.Select(_ => Unit.Default).InvokeCommand(CancelConferenceApi);
+            smsInviteSent.Subscribe(ClearSmssInvitesSentState);
+            CancelConferenceApi.Where(response => response.IsSuccessStatusCode)
+                .SelectMany(_ => Observable.FromAsync(RemoveConferenceFromCalendar))
+                .ObserveOn(RxApp.MainThreadScheduler)
+                .Subscribe(unit =>
+                {
+                    ClearSelectedMeeting(unit);
+                    _app.AppStatus.NewConferenceListDataAvailable = true;
+                });
+            CancelConferenceApi.Where(response => !response.IsSuccessStatusCode).Select(_ => Unit.Default).Subscribe(ClearSelectedMeeting);
+
+            // a recording: download and play
+            _selectedMeetingRecordingFileName = this.WhenAnyValue(model => model.SelectedMeeting)
+                .Select(GetMeetingFullFilePath)
+                .ToProperty(this, model => model.SelectedMeetingRecordingFullFilePath);
+
+            RequestConferenceDownloadAction = ReactiveCommand.CreateFromObservable(ShowConferenceRecordingActionSheetInteractionStream);
+            meetingSelected.Where(meeting => meeting.RecordingDate.HasValue)
+                .Select(_ => Unit.Default)
+                .InvokeCommand(RequestConferenceDownloadAction);
+            meetingSelected.Where(meeting => !meeting.ScheduledDate.HasValue && !meeting.RecordingDate.HasValue)
+                .Select(_ => Unit.Default)
+                .Subscribe(ClearSelectedMeeting);
+
+            DownloadConferenceRecording = ReactiveCommand.CreateFromTask(() =>
+                apiClient.DownloadConferenceRecording(UserSettings.EmailAddress, SelectedMeeting.AdminPin, SelectedMeeting.RecordingDate.Value),
+                IsInternetConnectivityAvailable);
+            RequestConferenceDownloadAction.Where(action => action == "Download and Play")
+                .Select(_ => Unit.Default)
+                .InvokeCommand(DownloadConferenceRecording);
+            RequestConferenceDownloadAction.Where(action => action != "Download and Play").Subscribe(ClearSelectedMeeting);
+
+            SaveDownloadedHttpContentToDisk = ReactiveCommand.CreateFromTask<HttpContent, string>(SaveHttpContentToDisk);
+            DownloadConferenceRecording.Where(content => content != null).InvokeCommand(SaveDownloadedHttpContentToDisk);
+            DownloadConferenceRecording.Where(content => content == null).Subscribe(ClearSelectedMeeting);
+            DownloadConferenceRecording.ThrownExceptions.Select(_ => Unit.Default).Subscribe(ClearSelectedMeeting);
+            SaveDownloadedHttpContentToDisk.Subscribe(SetFileForPlaybackFilePath);
+            SaveDownloadedHttpContentToDisk.Subscribe(ClearSelectedMeeting);
+
+            this.WhenActivated(disposables =>
+            {
+                SetUpViewModelPropertiesFromStorageAndSettings(disposables);
+                SetNewConferenceDataListAvailableFlag(disposables);
+            });
+        }
 
         public string GetCancelConferenceSmsMessage(string name, DateTime scheduledTime)
         {

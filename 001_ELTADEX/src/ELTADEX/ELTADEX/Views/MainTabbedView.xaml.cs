@@ -9,8 +9,6 @@ using System.Reactive.Disposables;
 using ReactiveUI;
 using ELTADEX.Concrete;
 using System.Reactive.Subjects;
-using Microsoft.AppCenter.Analytics;
-using Microsoft.AppCenter;
 using Plugin.Connectivity;
 using Acr.UserDialogs;
 
@@ -43,7 +41,7 @@ namespace ELTADEX.Views
 
 
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class MeetingRescheduleNewDateTimeView : ContentPage, IViewFor<MeetingRescheduleNewDateTimeViewModel>, IActivatable
+    public partial class MeetingRescheduleNewDateTimeView : ContentPage, IViewFor<MeetingRescheduleNewDateTimeViewModel>, IActivatableView
     {
         public App App { get; } = Application.Current as App;
 

@@ -7,10 +7,6 @@ using Xamarin.Forms.Xaml;
 using ReactiveUI;
 using System.Reactive.Linq;
 using Acr.UserDialogs;
-using DTOs;
-using ELTADEX.Utilitys;
-using Microsoft.AppCenter.Analytics;
-using Microsoft.AppCenter.Crashes;
 using System.Net.Http;
 
 namespace ELTADEX.Views

@@ -22,7 +22,7 @@ using Acr.UserDialogs;
 namespace ELTADEX.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    public partial class PinDetailView : ContentPage, IViewFor<PinDetailViewModel>, IActivatable
+    public partial class PinDetailView : ContentPage, IViewFor<PinDetailViewModel>, IActivatableView
     {
         public App App { get; } = Application.Current as App;
         private Label PinNumberLabel { get; } = new Label();

@@ -1,0 +1,9 @@
+using Xamarin.Forms;
+
+namespace ELTADEX
+{
+    public class ImageEx : Image
+    {
+        public AspectEx AspectEx { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace ELTADEX
+{
+    public class SbfButton : Button
+    {
+    }
+}

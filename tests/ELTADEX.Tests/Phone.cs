@@ -1,0 +1,106 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Http;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json;
+using System.Threading;
+
+namespace ELTADEX.Tests
+{
+    /// <summary>
+    /// Starts the conference server stand-in on a free loopback port and, for each Run, the phone (the Device program)
+    /// on one data folder, with a list of screen commands; hands back what the screen showed.
+    /// </summary>
+    public sealed class Phone : IDisposable
+    {
+        static readonly string Root = FindRoot();
+        static readonly string Configuration = AppContext.BaseDirectory.Contains("Release") ? "Release" : "Debug";
+        readonly Process _server;
+        readonly StringBuilder _log = new StringBuilder();
+        public string Url { get; }
+        public string DataDir { get; } = Directory.CreateTempSubdirectory("eltadex-phone").FullName;
+        public string RecordingsDir { get; } = Directory.CreateTempSubdirectory("eltadex-recordings").FullName;
+        public string Contacts => Path.Combine(DataDir, "contacts.txt");
+
+        public Phone(params string[] contacts)
+        {
+            File.WriteAllLines(Contacts, contacts);
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Url = "http://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var started = new ManualResetEventSlim();
+            _server = Start("EltadexApi", $"--urls {Url} --recordings {RecordingsDir}", null, line =>
+            {
+                lock (_log) _log.AppendLine(line);
+                if (line.Contains("Now listening on")) started.Set();
+            });
+            if (!started.Wait(TimeSpan.FromSeconds(60))) throw new Exception("server did not start: " + Log);
+        }
+
+        public string Log { get { lock (_log) return _log.ToString(); } }
+
+        /// <summary>Boots the app on the phone, runs the commands, then quits; returns all the phone printed.</summary>
+        public string Run(params string[] commands)
+        {
+            var output = new StringBuilder();
+            var device = Start("Device", $"--data {DataDir} --contacts {Contacts}", Url, line => { lock (output) output.AppendLine(line); });
+            foreach (var command in commands) device.StandardInput.WriteLine(command);
+            device.StandardInput.WriteLine("quit");
+            device.StandardInput.Close();
+            if (!device.WaitForExit(180_000)) device.Kill(true);
+            device.WaitForExit();
+            lock (output) return output.ToString();
+        }
+
+        /// <summary>Signs up on a first start and waits for the Home tab to show the new room.</summary>
+        public static string[] SignUp(string name = "Jane Doe", string email = "jane@example.com") => new[]
+        {
+            "wait Welcome", $"type NameEntry {name}", $"type EmailEntry {email}", "tap Next", "wait Your Room",
+        };
+
+        /// <summary>Posts to the server as another client would (the website, for one).</summary>
+        public JsonElement Post(string route, object body)
+        {
+            using var http = new HttpClient();
+            var response = http.PostAsync(Url + route, new StringContent(JsonSerializer.Serialize(body), Encoding.UTF8, "application/json")).Result;
+            var text = response.Content.ReadAsStringAsync().Result;
+            return JsonDocument.Parse(text.Length == 0 ? "null" : text).RootElement;
+        }
+
+        static Process Start(string project, string arguments, string apiUrl, Action<string> onLine)
+        {
+            var dll = Path.Combine(Root, "stubs", project, "bin", Configuration, "net10.0", project + ".dll");
+            var info = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}")
+            {
+                RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
+            };
+            if (apiUrl != null) info.Environment["ELTADEX_API_URL"] = apiUrl;
+            var process = new Process { StartInfo = info };
+            process.OutputDataReceived += (_, e) => { if (e.Data != null) onLine(e.Data); };
+            process.ErrorDataReceived += (_, e) => { if (e.Data != null) onLine(e.Data); };
+            process.Start();
+            process.BeginOutputReadLine();
+            process.BeginErrorReadLine();
+            return process;
+        }
+
+        static string FindRoot()
+        {
+            var dir = new DirectoryInfo(AppContext.BaseDirectory);
+            while (!File.Exists(Path.Combine(dir.FullName, "ELTADEX.sln"))) dir = dir.Parent;
+            return dir.FullName;
+        }
+
+        public void Dispose()
+        {
+            try { _server.Kill(true); } catch (InvalidOperationException) { }
+            Directory.Delete(DataDir, true);
+            Directory.Delete(RecordingsDir, true);
+        }
+    }
+}
