@@ -2,11 +2,13 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
 using System.Text;
 using System.Text.Json;
+using System.Text.RegularExpressions;
 using System.Threading;
 
 namespace ELTADEX.Tests
@@ -44,12 +46,30 @@ namespace ELTADEX.Tests
 
         public string Log { get { lock (_log) return _log.ToString(); } }
 
-        /// <summary>Boots the app on the phone, runs the commands, then quits; returns all the phone printed.</summary>
-        public string Run(params string[] commands)
+        /// <summary>The conferences the server made, in order, from its log.</summary>
+        public (string Admin, string User)[] Rooms => Regex.Matches(Log, @"admin PIN (\d+), user PIN (\d+)")
+            .Select(match => (match.Groups[1].Value, match.Groups[2].Value)).ToArray();
+
+        /// <summary>
+        /// Boots the app on the phone, runs the commands, then quits; returns all the phone printed. A command may be a
+        /// Func: it is asked for its command once the phone has done all before it, and may wait (for the server's log).
+        /// </summary>
+        public string Run(params object[] commands)
         {
             var output = new StringBuilder();
             var device = Start("Device", $"--data {DataDir} --contacts {Contacts}", Url, line => { lock (output) output.AppendLine(line); });
-            foreach (var command in commands) device.StandardInput.WriteLine(command);
+            int screens = 0;
+            foreach (var command in commands.SelectMany(c => c as object[] ?? new[] { c }))
+            {
+                if (command is Func<string> next)
+                {
+                    device.StandardInput.WriteLine("screen");
+                    screens++;
+                    Until(() => { lock (output) return Regex.Matches(output.ToString(), "^> screen$", RegexOptions.Multiline).Count >= screens; });
+                    device.StandardInput.WriteLine(next());
+                }
+                else device.StandardInput.WriteLine(command);
+            }
             device.StandardInput.WriteLine("quit");
             device.StandardInput.Close();
             if (!device.WaitForExit(180_000)) device.Kill(true);
@@ -57,10 +77,27 @@ namespace ELTADEX.Tests
             lock (output) return output.ToString();
         }
 
+        /// <summary>The link code that the server wrote to its log for that email, as the user's answer.</summary>
+        public Func<string> AnswerLinkCode(string email = "jane@example.com") => () =>
+        {
+            var pattern = $"LINK CODE for {Regex.Escape(email)}: (\\d{{6}})";
+            Until(() => Regex.IsMatch(Log, pattern));
+            return "answer " + Regex.Matches(Log, pattern)[^1].Groups[1].Value;
+        };
+
+        /// <summary>Lets the app run for a while before the next command.</summary>
+        public static Func<string> Pause(double seconds) => () => { Thread.Sleep(TimeSpan.FromSeconds(seconds)); return "screen"; };
+
+        static void Until(Func<bool> condition)
+        {
+            var deadline = DateTime.UtcNow.AddSeconds(60);
+            while (!condition() && DateTime.UtcNow < deadline) Thread.Sleep(100);
+        }
+
         /// <summary>Signs up on a first start and waits for the Home tab to show the new room.</summary>
         public static string[] SignUp(string name = "Jane Doe", string email = "jane@example.com") => new[]
         {
-            "wait Welcome", $"type NameEntry {name}", $"type EmailEntry {email}", "tap Next", "wait Your Room",
+            "wait Welcome", $"type NameEntry {name}", $"type EmailEntry {email}", "tap Next", "wait Record Conferences",
         };
 
         /// <summary>Posts to the server as another client would (the website, for one).</summary>
