@@ -27,12 +27,12 @@ namespace ELTADEX.Tests
         public void CallsListsScheduledConferencesAndRecordingsOrThePlaceholders()
         {
             using var phone = new Phone();
-            var screen = phone.Run(Phone.SignUp(), "tab Calls", "wait no Recordings");
+            var screen = phone.Run(phone.SignUp(), "tab Calls", "wait no Recordings");
             Assert.Contains("-- Scheduled Conferences --\n  1. No scheduled Conference Calls  You can arrange a Conference Call from the Home Tab", screen);
             Assert.Contains("-- Recordings --\n  2. You have no Recordings.  Conference recordings will be made available here", screen);
 
             File.WriteAllBytes(Path.Combine(phone.RecordingsDir, $"{phone.Rooms[0].Admin}_202611050930.mp3"), new byte[1234]);
-            screen = phone.Run(Schedule);
+            screen = phone.Run(phone.Home, Schedule);
             var pin = phone.Rooms[0].User;
             Assert.Contains($"-- Scheduled Conferences --\n  1. {pin} (Standup)  {When:dd MMMM yyyy} 10:00", Last(screen));
             Assert.Contains($"-- Recordings --\n  2. {pin}  05 November 2026 09:30", Last(screen));
@@ -42,7 +42,7 @@ namespace ELTADEX.Tests
         public void CancelTextsTheAttendeesCancelsOnTheServerAndRemovesTheCalendarEntry()
         {
             using var phone = new Phone();
-            var screen = phone.Run(Phone.SignUp(), Schedule, "select ConferenceListView Standup", "wait Scheduled Conference",
+            var screen = phone.Run(phone.SignUp(), Schedule, "select ConferenceListView Standup", "wait Scheduled Conference",
                 "answer Leave Unchanged", Phone.Pause(0.5), "select ConferenceListView Standup", "wait Scheduled Conference", "answer Cancel Conference",
                 "wait has been cancelled", "back", "wait No scheduled Conference Calls");
             Assert.Single(Regex.Matches(phone.Log, "MEETING \\d+ cancelled"));
@@ -58,7 +58,7 @@ namespace ELTADEX.Tests
         {
             using var phone = new Phone();
             var moved = When.AddDays(5);
-            var screen = phone.Run(Phone.SignUp(), Schedule, "select ConferenceListView Standup", "wait Scheduled Conference",
+            var screen = phone.Run(phone.SignUp(), Schedule, "select ConferenceListView Standup", "wait Scheduled Conference",
                 "answer Reschedule Conference", "wait Reschedule your conference", $"date MeetingDatePicker {moved:yyyy-MM-dd}",
                 "time MeetingTimePicker 14:15", "tap Send Updated Invites", "wait has been rescheduled", "back", "wait Conference Rescheduled",
                 "answer OK", $"wait {moved:dd MMMM yyyy} 14:15");
@@ -72,10 +72,10 @@ namespace ELTADEX.Tests
         public void ARecordingIsDownloadedAndPlayedOrDeleted()
         {
             using var phone = new Phone();
-            phone.Run(Phone.SignUp());
+            phone.Run(phone.SignUp());
             var recording = Path.Combine(phone.RecordingsDir, $"{phone.Rooms[0].Admin}_202611050930.mp3");
             File.WriteAllBytes(recording, new byte[4321]);
-            var screen = phone.Run("wait Record Conferences", "tab Calls", "wait 05 November", "select ConferenceListView 05 November",
+            var screen = phone.Run(phone.Home, "tab Calls", "wait 05 November", "select ConferenceListView 05 November",
                 "wait Conference Recording", "answer Download and Play", "wait [Audio player]", "back",
                 "menu ConferenceListView 05 November Delete", "wait no Recordings");
             Assert.Matches(@"\[Audio player\] playing .*/files/Recordings/\d+\.mp3 \(4321 bytes\)", screen);

@@ -10,11 +10,11 @@ namespace ELTADEX.Tests
         public void SignUpShowsTheServersPinAndASecondStartGoesToTheTabs()
         {
             using var phone = new Phone();
-            var screen = phone.Run(Phone.SignUp());
+            var screen = phone.Run(phone.SignUp());
             Assert.Contains("NEW CONFERENCE 1 for Jane Doe <jane@example.com>", phone.Log);
             Assert.Matches($"== Home ==\\n.*\\n{phone.Rooms[0].User}", screen);
 
-            var second = phone.Run("wait Record Conferences");
+            var second = phone.Run(phone.Home);
             Assert.DoesNotContain("Welcome", second);
             Assert.Contains(phone.Rooms[0].User, second);
         }
@@ -33,12 +33,12 @@ namespace ELTADEX.Tests
         public void NewRoomsAreListedFavouritesFirstAndTheChosenOneIsShown()
         {
             using var phone = new Phone();
-            var screen = phone.Run(Phone.SignUp(), "tap Generate NEW Room?", "wait [>]", "tap >", "wait Select Room");
+            var screen = phone.Run(phone.SignUp(), "tap Generate NEW Room?", "wait [>]", "tap >", "wait Select Room");
             var (first, second) = (phone.Rooms[0].User, phone.Rooms[1].User);
             Assert.Matches($"{second}  \\[>\\]", screen);
             Assert.Matches($"1\\. PinButton: <unpinned.png>  {first}", screen);
 
-            screen = phone.Run("wait Record Conferences", "tap >", "wait Select Room", $"tap PinButton {second}", "wait <pinned.png>",
+            screen = phone.Run(phone.Home, "wait [>]", "tap >", "wait Select Room", $"tap PinButton {second}", "wait <pinned.png>",
                 $"tap {first}", "wait Record Conferences");
             Assert.Matches($"1\\. PinButton: <pinned.png>  {second}.*\\n.*2\\. PinButton: <unpinned.png>  {first}", screen);
             Assert.Matches($"== Home ==\\n.*\\n{first}  \\[>\\]", screen.Substring(screen.LastIndexOf("==== screen")));
@@ -48,13 +48,13 @@ namespace ELTADEX.Tests
         public void RecordingFollowsTheBoxAndGoesBackWhenTheServerRefuses()
         {
             using var phone = new Phone();
-            var screen = phone.Run(Phone.SignUp(), "check RecordingEnabled off", Phone.Pause(1));
+            var screen = phone.Run(phone.SignUp(), "check RecordingEnabled off", phone.AfterLog("RECORDING off"));
             Assert.Contains($"RECORDING off for admin PIN {phone.Rooms[0].Admin}", phone.Log);
             Assert.Contains("RecordingEnabled [ ]", screen.Substring(screen.LastIndexOf("==== screen")));
 
             using var otherServer = new Phone();
             foreach (var file in Directory.GetFiles(phone.DataDir)) File.Copy(file, Path.Combine(otherServer.DataDir, Path.GetFileName(file)), true);
-            screen = otherServer.Run("wait Record Conferences", "check RecordingEnabled off", Phone.Pause(1));
+            screen = otherServer.Run(otherServer.Home, "check RecordingEnabled off", otherServer.AfterLog("REFUSED UpdateConferenceRecordingEnabled"), Phone.Pause(0.5));
             Assert.Contains($"REFUSED UpdateConferenceRecordingEnabled: unknown admin PIN {phone.Rooms[0].Admin}", otherServer.Log);
             Assert.Contains("RecordingEnabled [x]", screen.Substring(screen.LastIndexOf("==== screen")));
         }
@@ -63,7 +63,7 @@ namespace ELTADEX.Tests
         public void DialWithoutANumberRemindsOfThePinThenDials()
         {
             using var phone = new Phone();
-            var screen = phone.Run(Phone.SignUp(), "tap Dial Conference Room", "wait Phone Number", "answer No thanks",
+            var screen = phone.Run(phone.SignUp(), "tap Dial Conference Room", "wait Phone Number", "answer No thanks",
                 "wait Remember your PIN", "answer OK", "wait [Dialer]");
             Assert.Contains($"You will be asked to enter the PIN Code {phone.Rooms[0].User}", screen);
             Assert.Contains("[Dialer] dialing +447700900335", screen);
@@ -74,7 +74,7 @@ namespace ELTADEX.Tests
         public void DialWithANumberPrescreensTheActiveRoom()
         {
             using var phone = new Phone();
-            var screen = phone.Run(Phone.SignUp(), "tap Dial Conference Room", "wait Phone Number", "answer +447700900999", "wait [Dialer]");
+            var screen = phone.Run(phone.SignUp(), "tap Dial Conference Room", "wait Phone Number", "answer +447700900999", "wait [Dialer]", phone.AfterLog("PRESCREEN"));
             Assert.Contains($"PRESCREEN +447700900999 for admin PIN {phone.Rooms[0].Admin}", phone.Log);
             Assert.Contains("[Dialer] dialing +447700900335", screen);
             Assert.DoesNotContain("Remember your PIN", screen);
@@ -84,7 +84,7 @@ namespace ELTADEX.Tests
         public void ShareHandsTheActivePinToTheShareSheet()
         {
             using var phone = new Phone();
-            var screen = phone.Run(Phone.SignUp(), "tap Share", "wait [Share sheet]");
+            var screen = phone.Run(phone.SignUp(), "tap Share", "wait [Share sheet]");
             Assert.Contains($"[Share sheet] New Conference: I’ve scheduled a conference for (enter date and time here). Pin code is {phone.Rooms[0].User},", screen);
         }
 
@@ -92,11 +92,12 @@ namespace ELTADEX.Tests
         public void HomeSendsThePushTokenAndRefreshesTheRecordingFlags()
         {
             using var phone = new Phone();
-            phone.Run(Phone.SignUp());
+            phone.Run(phone.SignUp(), phone.AfterLog("PUSH TOKEN"));
             Assert.Contains("PUSH TOKEN for jane@example.com: (none)", phone.Log);
             phone.Post("/Conferences/UpdateConferenceRecordingEnabled", new { adminPin = phone.Rooms[0].Admin, emailAddress = "jane@example.com", record = false });
 
-            var screen = phone.Run("wait record off", Phone.Pause(1));
+            var screen = phone.Run(phone.Home);
+            Assert.Contains($"REFRESH for jane@example.com: {phone.Rooms[0].Admin} record off", phone.Log);
             Assert.Contains("RecordingEnabled [ ]", screen.Substring(screen.LastIndexOf("==== screen")));
         }
 

@@ -23,6 +23,7 @@ namespace ELTADEX.Tests
         static readonly string Configuration = AppContext.BaseDirectory.Contains("Release") ? "Release" : "Debug";
         readonly Process _server;
         readonly StringBuilder _log = new StringBuilder();
+        int _logMark;
         public string Url { get; }
         public string DataDir { get; } = Directory.CreateTempSubdirectory("eltadex-phone").FullName;
         public string RecordingsDir { get; } = Directory.CreateTempSubdirectory("eltadex-recordings").FullName;
@@ -57,6 +58,7 @@ namespace ELTADEX.Tests
         public string Run(params object[] commands)
         {
             var output = new StringBuilder();
+            _logMark = Log.Length;
             var device = Start("Device", $"--data {DataDir} --contacts {Contacts}", Url, line => { lock (output) output.AppendLine(line); });
             int screens = 0;
             foreach (var command in commands.SelectMany(c => c as object[] ?? new[] { c }))
@@ -77,12 +79,11 @@ namespace ELTADEX.Tests
             lock (output) return output.ToString();
         }
 
-        /// <summary>The link code that the server wrote to its log for that email, as the user's answer.</summary>
-        public Func<string> AnswerLinkCode(string email = "jane@example.com") => () =>
+        /// <summary>Waits until the server's log of this run matches (the count-th time), then gives the command ({1}: that match's first group).</summary>
+        public Func<string> AfterLog(string pattern, string command = "screen", int count = 1) => () =>
         {
-            var pattern = $"LINK CODE for {Regex.Escape(email)}: (\\d{{6}})";
-            Until(() => Regex.IsMatch(Log, pattern));
-            return "answer " + Regex.Matches(Log, pattern)[^1].Groups[1].Value;
+            Until(() => Regex.Matches(Log.Substring(_logMark), pattern).Count >= count);
+            return string.Format(command, Regex.Matches(Log.Substring(_logMark), pattern)[count - 1].Groups.Cast<Group>().Select(group => group.Value).ToArray());
         };
 
         /// <summary>Lets the app run for a while before the next command.</summary>
@@ -94,11 +95,14 @@ namespace ELTADEX.Tests
             while (!condition() && DateTime.UtcNow < deadline) Thread.Sleep(100);
         }
 
-        /// <summary>Signs up on a first start and waits for the Home tab to show the new room.</summary>
-        public static string[] SignUp(string name = "Jane Doe", string email = "jane@example.com") => new[]
+        /// <summary>Signs up on a first start, then waits for Home to have refreshed the rooms from the server.</summary>
+        public object[] SignUp(string name = "Jane Doe", string email = "jane@example.com") => new object[]
         {
-            "wait Welcome", $"type NameEntry {name}", $"type EmailEntry {email}", "tap Next", "wait Record Conferences",
+            "wait Welcome", $"type NameEntry {name}", $"type EmailEntry {email}", "tap Next", Home[0], Home[1], Home[2],
         };
+
+        /// <summary>A later start: Home, once it has refreshed the stored rooms from the server.</summary>
+        public object[] Home => new object[] { "wait Record Conferences", AfterLog("REFRESH for"), Pause(0.5) };
 
         /// <summary>Posts to the server as another client would (the website, for one).</summary>
         public JsonElement Post(string route, object body)

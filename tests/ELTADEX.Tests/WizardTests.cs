@@ -15,18 +15,18 @@ namespace ELTADEX.Tests
         public void DateAndTimePageAsksForTheCalendarOnceThenInvitesPeople()
         {
             using var phone = new Phone(Contacts);
-            var screen = phone.Run(Phone.SignUp(), "tap Schedule Conference", "wait Choose Date");
+            var screen = phone.Run(phone.SignUp(), "tap Schedule Conference", "wait Choose Date");
             Assert.Contains($"MeetingDatePicker = {DateTime.Today:yyyy-MM-dd}", screen);
             Assert.Matches($"MeetingTimePicker = {DateTime.Now.AddHours(2):HH}:", screen);
             Assert.DoesNotContain("Switch Conference Room", Last(screen));
 
-            screen = phone.Run("tap Generate NEW Room?", "wait [>]", "tap Schedule Conference", "wait Choose Date",
+            screen = phone.Run(phone.Home, "tap Generate NEW Room?", "wait [>]", "tap Schedule Conference", "wait Choose Date",
                 "tap Switch Conference Room", "wait Select Room", "back", "tap Next", "wait Add Conferences to Calendar?", "answer OK",
                 "wait Allow ELTADEX to access calendar?", "answer allow", "wait Invite People");
             Assert.Contains($"Your Selected Conference Room is {phone.Rooms[1].User}", screen);
             Assert.Contains("== < Select Room ==", screen);
 
-            screen = phone.Run("wait Record Conferences", "tap Schedule Conference", "wait Choose Date", "tap Next", "wait Invite People");
+            screen = phone.Run(phone.Home, "tap Schedule Conference", "wait Choose Date", "tap Next", "wait Invite People");
             Assert.DoesNotContain("Add Conferences to Calendar?", screen);
         }
 
@@ -34,7 +34,7 @@ namespace ELTADEX.Tests
         public void InvitePeopleFromTheContactBookAndByHand()
         {
             using var phone = new Phone(Contacts);
-            var screen = phone.Run(Phone.SignUp(), "tap Schedule Conference", "wait Choose Date", "tap Next", "wait Add Conferences",
+            var screen = phone.Run(phone.SignUp(), "tap Schedule Conference", "wait Choose Date", "tap Next", "wait Add Conferences",
                 "answer OK", "wait Allow", "answer deny", "wait Invite People", "tap Next", "wait No Contacts", "answer OK",
                 "tap Select Contact", "wait Allow ELTADEX to access contacts?", "answer allow", "wait pick a contact", "answer Bob Jones",
                 "wait Bob Jones", "tap Select Contact", "wait pick a contact", "answer Ann Smith", "wait How would you like to contact Ann Smith?",
@@ -55,7 +55,7 @@ namespace ELTADEX.Tests
         {
             using var phone = new Phone(Contacts);
             var when = DateTime.Today.AddDays(3);
-            var screen = phone.Run(Phone.SignUp(), "tap Schedule Conference", "wait Choose Date", $"date MeetingDatePicker {when:yyyy-MM-dd}",
+            var screen = phone.Run(phone.SignUp(), "tap Schedule Conference", "wait Choose Date", $"date MeetingDatePicker {when:yyyy-MM-dd}",
                 "time MeetingTimePicker 09:45", "tap Next", "wait Add Conferences", "answer OK", "wait Allow", "answer allow", "wait Invite People",
                 "tap Add SMS", "wait Phone Number", "answer +447700900333", "wait 333", "tap Add Email", "wait Email Address",
                 "answer zed@example.com", "wait zed@", "tap Next", "wait SMS Permissions", "answer OK", "wait Allow", "answer allow",
