@@ -12,12 +12,9 @@ namespace ELTADEX.Concrete
 {
     public class EltadexApiClient : IEltadexApiClient
     {
-        /// <summary>
-        /// The conference server's address comes from the ELTADEX_API_URL setting.
-        /// </summary>
-        public static string BaseAddress => Environment.GetEnvironmentVariable("ELTADEX_API_URL") ?? "http://localhost:5000";
-
-        private readonly IEltadexApi _api = RestService.For<IEltadexApi>(BaseAddress);
+        // The conference server's address comes from the ELTADEX_API_URL setting.
+        private readonly IEltadexApi _api =
+            RestService.For<IEltadexApi>(Environment.GetEnvironmentVariable("ELTADEX_API_URL") ?? "http://localhost:5000");
 
         public Task<ConferenceCreationDto> CreateConferencePin(string fullName, string email) =>
             _api.CreateNewConference(new ConferenceCreationRequestDto { FullName = fullName, EmailAddress = email });
