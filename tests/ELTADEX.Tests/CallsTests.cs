@@ -36,6 +36,11 @@ namespace ELTADEX.Tests
             var pin = phone.Rooms[0].User;
             Assert.Contains($"-- Scheduled Conferences --\n  1. {pin} (Standup)  {When:dd MMMM yyyy} 10:00", Last(screen));
             Assert.Contains($"-- Recordings --\n  2. {pin}  05 November 2026 09:30", Last(screen));
+
+            phone.StopServer();
+            screen = phone.Run("wait Record Conferences", "tab Calls", Phone.Pause(1));
+            Assert.DoesNotContain("FATAL", screen);
+            Assert.Contains("-- Scheduled Conferences --", Last(screen));
         }
 
         [Fact]
@@ -51,6 +56,14 @@ namespace ELTADEX.Tests
             Assert.Contains("EMAIL to zed@example.com: cancelled 'Standup'", phone.Log);
             Assert.Contains($"[Calendar] CON-FLAB: deleted event \"Standup\" {When:yyyy-MM-dd} 10:00", screen);
             Assert.DoesNotContain("(Standup)", Last(screen));
+
+            // a cancel that can't reach the server leaves the conference listed
+            phone.Post("/Conferences/CreateMeeting", new { description = "Retro", date = When, adminPin = phone.Rooms[0].Admin,
+                attendees = new[] { new { contactName = "Ann", destination = "+447700900111" } } });
+            screen = phone.Run(phone.Home, "tab Calls", "wait (Retro)", new Func<string>(() => { phone.StopServer(); return "select ConferenceListView Retro"; }),
+                "wait Scheduled Conference", "answer Cancel Conference", "wait has been cancelled", "back", Phone.Pause(1));
+            Assert.DoesNotContain("FATAL", screen);
+            Assert.Contains("(Retro)", Last(screen));
         }
 
         [Fact]
@@ -75,9 +88,14 @@ namespace ELTADEX.Tests
             phone.Run(phone.SignUp());
             var recording = Path.Combine(phone.RecordingsDir, $"{phone.Rooms[0].Admin}_202611050930.mp3");
             File.WriteAllBytes(recording, new byte[4321]);
+            var blocker = Path.Combine(phone.DataDir, "files", "Recordings");
+            File.WriteAllText(blocker, "a file where the Recordings folder goes: saving the download fails");
             var screen = phone.Run(phone.Home, "tab Calls", "wait 05 November", "select ConferenceListView 05 November",
+                "wait Conference Recording", "answer Download and Play", Phone.Pause(1),
+                new Func<string>(() => { File.Delete(blocker); return "select ConferenceListView 05 November"; }),
                 "wait Conference Recording", "answer Download and Play", "wait [Audio player]", "back",
                 "menu ConferenceListView 05 November Delete", "wait no Recordings");
+            Assert.DoesNotContain("FATAL", screen);
             Assert.Matches(@"\[Audio player\] playing .*/files/Recordings/\d+\.mp3 \(4321 bytes\)", screen);
             Assert.Contains("RECORDING DELETED", phone.Log);
             Assert.False(File.Exists(recording));

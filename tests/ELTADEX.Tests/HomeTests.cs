@@ -57,6 +57,11 @@ namespace ELTADEX.Tests
             screen = otherServer.Run(otherServer.Home, "check RecordingEnabled off", otherServer.AfterLog("REFUSED UpdateConferenceRecordingEnabled"), Phone.Pause(0.5));
             Assert.Contains($"REFUSED UpdateConferenceRecordingEnabled: unknown admin PIN {phone.Rooms[0].Admin}", otherServer.Log);
             Assert.Contains("RecordingEnabled [x]", screen.Substring(screen.LastIndexOf("==== screen")));
+
+            otherServer.StopServer();
+            screen = otherServer.Run("wait Record Conferences", "check RecordingEnabled off", Phone.Pause(1));
+            Assert.DoesNotContain("FATAL", screen);
+            Assert.Contains("RecordingEnabled [x]", screen.Substring(screen.LastIndexOf("==== screen")));
         }
 
         [Fact]

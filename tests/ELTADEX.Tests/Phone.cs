@@ -68,7 +68,9 @@ namespace ELTADEX.Tests
                     device.StandardInput.WriteLine("screen");
                     screens++;
                     Until(() => { lock (output) return Regex.Matches(output.ToString(), "^> screen$", RegexOptions.Multiline).Count >= screens; });
-                    device.StandardInput.WriteLine(next());
+                    var line = next();
+                    if (line == "screen") screens++;
+                    device.StandardInput.WriteLine(line);
                 }
                 else device.StandardInput.WriteLine(command);
             }
@@ -103,6 +105,13 @@ namespace ELTADEX.Tests
 
         /// <summary>A later start: Home, once it has refreshed the stored rooms from the server.</summary>
         public object[] Home => new object[] { "wait Record Conferences", AfterLog("REFRESH for"), Pause(0.5) };
+
+        /// <summary>Stops the server, as when the phone can't reach it.</summary>
+        public void StopServer()
+        {
+            _server.Kill(true);
+            _server.WaitForExit();
+        }
 
         /// <summary>Posts to the server as another client would (the website, for one).</summary>
         public JsonElement Post(string route, object body)

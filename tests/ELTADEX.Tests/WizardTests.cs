@@ -70,6 +70,20 @@ namespace ELTADEX.Tests
             Assert.Contains("ContactName: New Attendee  ContactDestinationLabel: zed@example.com", screen.Substring(screen.IndexOf("Conference Created")));
             Assert.Matches($"\"ParticipantPin\": \"{pin}\"", File.ReadAllText(Path.Combine(phone.DataDir, "useraccount.json")));
             Assert.Contains("== Your Room ==", Last(screen));
+
+            // a server that refuses the meeting, then one that can't be reached: no success, no calendar entry, no crash
+            using var otherServer = new Phone(Contacts);
+            foreach (var file in Directory.GetFiles(phone.DataDir)) File.Copy(file, Path.Combine(otherServer.DataDir, Path.GetFileName(file)), true);
+            string[] invite = { "tap Schedule Conference", "wait Choose Date", "tap Next", "wait Invite People", "tap Add Email",
+                "wait Email Address", "answer zed@example.com", "wait zed@", "tap Next", "wait Conference Summary", "tap Send Invites" };
+            screen = otherServer.Run(otherServer.Home, invite, otherServer.AfterLog("REFUSED CreateMeeting"), Phone.Pause(1));
+            Assert.DoesNotContain("Success!", screen);
+            Assert.DoesNotContain("added event", screen);
+            Assert.DoesNotContain("Completing Invites", Last(screen));
+            otherServer.StopServer();
+            screen = otherServer.Run("wait Record Conferences", invite, Phone.Pause(1));
+            Assert.DoesNotContain("FATAL", screen);
+            Assert.Contains("Conference Summary", Last(screen));
         }
     }
 }

@@ -62,7 +62,8 @@ namespace ELTADEX.Views
 											)
 											);
 
-			PublishMeetingToApi.Subscribe(async message =>
+			PublishMeetingToApi.ThrownExceptions.Subscribe(e => Console.WriteLine(e));
+			PublishMeetingToApi.Where(response => response.IsSuccessStatusCode).Subscribe(async message =>
 			{
 				try
 				{

@@ -104,9 +104,12 @@ namespace ELTADEX.Views
             ViewModel.PublishMeetingToApi.IsExecuting
                 .Where(isExecuting => !isExecuting)
                 .Skip(1)
+                .Subscribe(_ => _progressDialog.Hide());
+
+            ViewModel.PublishMeetingToApi
+                .Where(response => response.IsSuccessStatusCode)
                 .Subscribe(async _ =>
                 {
-                    _progressDialog.Hide();
                     await DisplayAlert("Success!", "Your Conference participants have been notified.", "OK");
                     await this.Navigation.PushAsync(new MeetingWizardInviteConfirmationFinishedView(meetingInvitation));
                 });

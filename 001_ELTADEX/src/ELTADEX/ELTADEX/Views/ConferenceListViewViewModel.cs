@@ -86,6 +86,7 @@ namespace ELTADEX.Views
                 return await apiClient.GetMeetings(pins.Select(pin => pin.AdminPin).ToList());
             }, IsInternetConnectivityAvailable);
             FetchAllMeetingsFromApi.Subscribe(UpdateMeetingList);
+            FetchAllMeetingsFromApi.ThrownExceptions.Subscribe(e => Console.WriteLine(e));
 
             AppearingStream.InvokeCommand(FetchAllMeetingsFromApi);
             _app.AppStatus.WhenAnyValue(status => status.NewConferenceListDataAvailable)
@@ -124,6 +125,7 @@ namespace ELTADEX.Views
                     _app.AppStatus.NewConferenceListDataAvailable = true;
                 });
             CancelConferenceApi.Where(response => !response.IsSuccessStatusCode).Select(_ => Unit.Default).Subscribe(ClearSelectedMeeting);
+            CancelConferenceApi.ThrownExceptions.Select(_ => Unit.Default).Subscribe(ClearSelectedMeeting);
 
             // a recording: download and play
             _selectedMeetingRecordingFileName = this.WhenAnyValue(model => model.SelectedMeeting)
@@ -152,6 +154,7 @@ namespace ELTADEX.Views
             DownloadConferenceRecording.ThrownExceptions.Select(_ => Unit.Default).Subscribe(ClearSelectedMeeting);
             SaveDownloadedHttpContentToDisk.Subscribe(SetFileForPlaybackFilePath);
             SaveDownloadedHttpContentToDisk.Subscribe(ClearSelectedMeeting);
+            SaveDownloadedHttpContentToDisk.ThrownExceptions.Select(_ => Unit.Default).Subscribe(ClearSelectedMeeting);
 
             this.WhenActivated(disposables =>
             {

@@ -112,14 +112,23 @@ namespace ELTADEX.Views
 
                 var update = args.Value;
 
-                var activePin = await BlobCache.UserAccount.GetObject<ActivePin>(Constants.ActiveConferenceKey);
-                var userSettings = await BlobCache.UserAccount.GetObject<UserSettings>(Constants.UserSettingsKey);
-
-                var apiClient = new EltadexApiClient();
-                var response = await apiClient.UpdateConferenceRecordingEnabled(activePin.AdminPin, userSettings.EmailAddress, update);
-
-                if (!response.IsSuccessStatusCode)
+                try
                 {
+                    var activePin = await BlobCache.UserAccount.GetObject<ActivePin>(Constants.ActiveConferenceKey);
+                    var userSettings = await BlobCache.UserAccount.GetObject<UserSettings>(Constants.UserSettingsKey);
+
+                    var apiClient = new EltadexApiClient();
+                    var response = await apiClient.UpdateConferenceRecordingEnabled(activePin.AdminPin, userSettings.EmailAddress, update);
+
+                    if (!response.IsSuccessStatusCode)
+                    {
+                        mSystemCheckedChanged = true;
+                        RecordingEnabled.IsChecked = !RecordingEnabled.IsChecked;
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Console.WriteLine(ex);
                     mSystemCheckedChanged = true;
                     RecordingEnabled.IsChecked = !RecordingEnabled.IsChecked;
                 }
