@@ -111,6 +111,7 @@ namespace ELTADEX.Views
                 }
 
                 var update = args.Value;
+                var updated = false;
 
                 try
                 {
@@ -119,16 +120,15 @@ namespace ELTADEX.Views
 
                     var apiClient = new EltadexApiClient();
                     var response = await apiClient.UpdateConferenceRecordingEnabled(activePin.AdminPin, userSettings.EmailAddress, update);
-
-                    if (!response.IsSuccessStatusCode)
-                    {
-                        mSystemCheckedChanged = true;
-                        RecordingEnabled.IsChecked = !RecordingEnabled.IsChecked;
-                    }
+                    updated = response.IsSuccessStatusCode;
                 }
                 catch (Exception ex)
                 {
                     Console.WriteLine(ex);
+                }
+
+                if (!updated)
+                {
                     mSystemCheckedChanged = true;
                     RecordingEnabled.IsChecked = !RecordingEnabled.IsChecked;
                 }
