@@ -1,0 +1,10 @@
+namespace ELTADEX.Views
+{
+    public class MainTabbedViewViewModel
+    {
+        public MainTabbedViewViewModel()
+        {
+
+        }
+    }
+}
