@@ -23,7 +23,7 @@ namespace ELTADEX.Tests
         public void InvitesTextOnlyThePhoneNumbersAndRecordingsGetPlainFileNames()
         {
             var attendees = new[] { new MeetingAttendee { Destination = "a@b.com" }, new MeetingAttendee { Destination = "+447700900111" } };
-            Assert.Equal(new[] { "+447700900111" }, Utils.GetDesintationPhoneNumbersFromAttendees(attendees));
+            Assert.Equal(new[] { "+447700900111" }, Utils.GetDestinationPhoneNumbersFromAttendees(attendees));
             Assert.Equal("1234501122026093000.mp3", "12345_01/12/2026 09:30:00.mp3".SanitiseFileName());
             Assert.True(new DateTime(2026, 12, 1, 9, 30, 59).IsCloseMatch(new DateTime(2026, 12, 1, 9, 30, 0)));
             Assert.False(new DateTime(2026, 12, 1, 9, 31, 0).IsCloseMatch(new DateTime(2026, 12, 1, 9, 30, 0)));

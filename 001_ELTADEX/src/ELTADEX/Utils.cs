@@ -38,7 +38,7 @@ namespace ELTADEX
             return string.Empty;
         }
 
-        public static string[] GetDesintationPhoneNumbersFromAttendees(IEnumerable<MeetingAttendee> attendees) =>
+        public static string[] GetDestinationPhoneNumbersFromAttendees(IEnumerable<MeetingAttendee> attendees) =>
             attendees.Where(attendee => !attendee.Destination.Contains("@")).Select(attendee => attendee.Destination).ToArray();
 
         public static bool IsNotNullOrEmpty(this string stringToCheck) =>

@@ -328,7 +328,7 @@ namespace ELTADEX.Views
 
             TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
 
-            var destinationsFromAttendeesName = Utils.GetDesintationPhoneNumbersFromAttendees(SelectedMeeting.Attendees);
+            var destinationsFromAttendeesName = Utils.GetDestinationPhoneNumbersFromAttendees(SelectedMeeting.Attendees);
 
             if (destinationsFromAttendeesName == null || !destinationsFromAttendeesName.Any())
             {

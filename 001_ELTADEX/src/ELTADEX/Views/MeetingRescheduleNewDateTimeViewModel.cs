@@ -10,11 +10,9 @@ using ReactiveUI.Fody.Helpers;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Linq.Expressions;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Reactive;
-using System.Reactive.Concurrency;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -27,62 +25,51 @@ namespace ELTADEX.Views
         {
             string userEmailAddress = string.Empty;
             string name = string.Empty;
-            BlobCache.UserAccount.GetObject<UserSettings>(Constants.UserSettingsKey).Subscribe<UserSettings>(delegate (UserSettings settings)
+            BlobCache.UserAccount.GetObject<UserSettings>(Constants.UserSettingsKey).Subscribe(settings =>
             {
                 userEmailAddress = settings.EmailAddress;
                 name = settings.FullName;
             });
-            this.RescheduleConferenceSms = ReactiveCommand.CreateFromTask<bool>(delegate () {
+            RescheduleConferenceSms = ReactiveCommand.CreateFromTask(() => {
                 ISmsService smsService = DependencyService.Get<ISmsService>(DependencyFetchTarget.GlobalInstance);
                 TaskCompletionSource<bool> source = new TaskCompletionSource<bool>();
-                string[] desintationPhoneNumbersFromAttendees = Utils.GetDesintationPhoneNumbersFromAttendees(this.Meeting.Attendees);
-                Task<bool> result;
-                if (desintationPhoneNumbersFromAttendees == null || !desintationPhoneNumbersFromAttendees.Any<string>())
+                string[] destinationPhoneNumbers = Utils.GetDestinationPhoneNumbersFromAttendees(Meeting.Attendees);
+                if (destinationPhoneNumbers == null || !destinationPhoneNumbers.Any())
                 {
-                    result = Task.FromResult(true);
+                    return Task.FromResult(true);
                 }
                 else
                 {
-                    string[] phoneNumbers = desintationPhoneNumbersFromAttendees;
-                    string description = this.Meeting.Description;
-                    DateTime value = this.Meeting.ScheduledDate.Value;
-                    DateTime newDateAndTime = this.NewDateAndTime;
-                    string conferenceMobilePhoneNumber = Constants.ConferenceMobilePhoneNumber;
-                    string participantPin = this.Meeting.ParticipantPin;
-                    smsService.SendSms(source, phoneNumbers, this.GetRescheduleSmsMessage(description, name, value, newDateAndTime, conferenceMobilePhoneNumber, participantPin));
-                    result = source.Task;
+                    smsService.SendSms(source, destinationPhoneNumbers, GetRescheduleSmsMessage(Meeting.Description, name, Meeting.ScheduledDate.Value, NewDateAndTime, Constants.ConferenceMobilePhoneNumber, Meeting.ParticipantPin));
+                    return source.Task;
                 }
-                return result;
-            }, null, null);
-            this.RescheduleConferenceApi = ReactiveCommand.CreateFromTask<HttpResponseMessage>(() => new EltadexApiClient().RescheduleConference(userEmailAddress, this.Meeting.AdminPin, this.NewDateAndTime, this.Meeting.iphone_conf_invites_id.Value), null, null);
-            this.RescheduleConferenceSms.Where<bool>((bool sent) => sent).Subscribe<bool>(delegate (bool _) {
-                this.SmsInvitesHaveBeenSent = true;
             });
-            ObservableAsPropertyExtensions.ToPropertyEx<MeetingRescheduleNewDateTimeViewModel, DateTime>(
-                WhenAnyMixin.WhenAnyValue<MeetingRescheduleNewDateTimeViewModel, DateTime, DateTime, TimeSpan>(this, (Expression<Func<MeetingRescheduleNewDateTimeViewModel, DateTime>>)(x => x.SelectedDate), (Expression<Func<MeetingRescheduleNewDateTimeViewModel, TimeSpan>>)(x => x.SelectedTime),
-                (DateTime date, TimeSpan timeSpan) => date.Add(timeSpan)), this, (Expression<Func<MeetingRescheduleNewDateTimeViewModel, DateTime>>)(x => x.NewDateAndTime),
-                default(DateTime), false, (IScheduler)null);
-            var conferenceCalendarInvitations = this.WhenAnyValue<MeetingRescheduleNewDateTimeViewModel, bool>(x => x.SmsInvitesHaveBeenSent).Where<bool>((bool sent) => sent);
+            RescheduleConferenceApi = ReactiveCommand.CreateFromTask(() => new EltadexApiClient().RescheduleConference(userEmailAddress, Meeting.AdminPin, NewDateAndTime, Meeting.iphone_conf_invites_id.Value));
+            RescheduleConferenceSms.Where(sent => sent).Subscribe(_ => {
+                SmsInvitesHaveBeenSent = true;
+            });
+            this.WhenAnyValue(x => x.SelectedDate, x => x.SelectedTime, (date, timeSpan) => date.Add(timeSpan))
+                .ToPropertyEx(this, x => x.NewDateAndTime);
+            var smsInvitesSent = this.WhenAnyValue(x => x.SmsInvitesHaveBeenSent).Where(sent => sent);
 
-            ReactiveCommandMixins.InvokeCommand(Observable.Select<bool, Unit>(conferenceCalendarInvitations, (bool _) => Unit.Default), 
-                (ReactiveCommandBase<Unit, HttpResponseMessage>)this.RescheduleConferenceApi);
-            conferenceCalendarInvitations.Subscribe<bool>(delegate (bool _) {
-                this.SmsInvitesHaveBeenSent = false;
+            smsInvitesSent.Select(_ => Unit.Default).InvokeCommand(RescheduleConferenceApi);
+            smsInvitesSent.Subscribe(_ => {
+                SmsInvitesHaveBeenSent = false;
             });
-            this.RescheduleCalendarEntry = ReactiveCommand.CreateFromTask(delegate () {
-                return Task.Run(async delegate {
+            RescheduleCalendarEntry = ReactiveCommand.CreateFromTask(() => {
+                return Task.Run(async () => {
                     try
                     {
-                        IList<Plugin.Calendars.Abstractions.Calendar> calendarsAsync = await CrossCalendars.Current.GetCalendarsAsync();
-                        Plugin.Calendars.Abstractions.Calendar calendar = EltadexExtensions.GetEltadexCalendar(calendarsAsync);
-                        DateTime value = this.Meeting.ScheduledDate.Value;
-                        DateTime d = new DateTime(value.Year, value.Month, value.Day, value.Hour, value.Minute, 0);
-                        DateTime d2 = d.AddHours(1.0).AddMinutes(1.0);
-                        CalendarEvent calendarEvent = (await CrossCalendars.Current.GetEventsAsync(calendar, d, d2)).FirstOrDefault<CalendarEvent>();
+                        var calendars = await CrossCalendars.Current.GetCalendarsAsync();
+                        var calendar = calendars.GetEltadexCalendar();
+                        DateTime scheduledDate = Meeting.ScheduledDate.Value;
+                        DateTime fromDateTime = new DateTime(scheduledDate.Year, scheduledDate.Month, scheduledDate.Day, scheduledDate.Hour, scheduledDate.Minute, 0);
+                        DateTime toDateTime = fromDateTime.AddHours(1).AddMinutes(1);
+                        CalendarEvent calendarEvent = (await CrossCalendars.Current.GetEventsAsync(calendar, fromDateTime, toDateTime)).FirstOrDefault();
                         if (calendarEvent != null)
                         {
-                            calendarEvent.Start = this.NewDateAndTime;
-                            calendarEvent.End = this.NewDateAndTime.AddHours(1.0);
+                            calendarEvent.Start = NewDateAndTime;
+                            calendarEvent.End = NewDateAndTime.AddHours(1);
                             await CrossCalendars.Current.AddOrUpdateEventAsync(calendar, calendarEvent);
                         }
                     }
@@ -90,35 +77,21 @@ namespace ELTADEX.Views
                     {
                     }
                 });
-            }, null, null);
-            ReactiveCommandMixins.InvokeCommand(Observable.Select<HttpResponseMessage, Unit>(Observable.Where<HttpResponseMessage>((IObservable<HttpResponseMessage>)this.RescheduleConferenceApi, 
-                (HttpResponseMessage response) => response.IsSuccessStatusCode), (HttpResponseMessage _) => Unit.Default), (ReactiveCommandBase<Unit, Unit>)this.RescheduleCalendarEntry);
+            });
+            RescheduleConferenceApi.Where(response => response.IsSuccessStatusCode).Select(_ => Unit.Default)
+                .InvokeCommand(RescheduleCalendarEntry);
         }
 
         public ReactiveCommand<Unit, Unit> RescheduleCalendarEntry { get; set; }
 
         public string GetRescheduleSmsMessage(string description, string name, DateTime oldScheduleTime, DateTime newScheduledTime, string phoneNumber, string pin)
         {
-            string text = oldScheduleTime.Day.Ordinalize() + " of " + oldScheduleTime.ToString("MMM");
-            string text2 = oldScheduleTime.ToString("HH:mm");
-            string text3 = newScheduledTime.Day.Ordinalize() + " of " + newScheduledTime.ToString("MMM");
-            string text4 = newScheduledTime.ToString("HH:mm");
-            return string.Concat(new string[]
-            {
-            "The conference call arranged by ",
-            name,
-            " at ",
-            text2,
-            " on the ",
-            text,
-            " has been rescheduled for ",
-            text4,
-            " on the ",
-            text3,
-            ". To access this conference dial 01632 960 000 and use PIN code ",
-            pin,
-            "."
-            });
+            string oldDay = oldScheduleTime.Day.Ordinalize() + " of " + oldScheduleTime.ToString("MMM");
+            string oldTime = oldScheduleTime.ToString("HH:mm");
+            string newDay = newScheduledTime.Day.Ordinalize() + " of " + newScheduledTime.ToString("MMM");
+            string newTime = newScheduledTime.ToString("HH:mm");
+            return $"The conference call arranged by {name} at {oldTime} on the {oldDay} has been rescheduled for {newTime} on the {newDay}." +
+                $" To access this conference dial 01632 960 000 and use PIN code {pin}.";
         }
 
         [Reactive]

@@ -97,7 +97,7 @@ namespace ELTADEX.Views
 			SendSmsInvites = ReactiveCommand.CreateFromTask(() =>
 			{
 				var smsService = DependencyService.Get<ISmsService>();
-				string[] destinations = Utils.GetDesintationPhoneNumbersFromAttendees(MeetingInvitation.MeetingAttendees);
+				string[] destinations = Utils.GetDestinationPhoneNumbersFromAttendees(MeetingInvitation.MeetingAttendees);
 
 				if (destinations == default || !destinations.Any())
 				{
