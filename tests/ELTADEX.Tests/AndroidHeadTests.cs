@@ -6,7 +6,7 @@ using Xunit;
 
 namespace ELTADEX.Tests
 {
-    /// <summary>Issue 6: the generated Events() mixins of 004 turn an Android object's events into streams.</summary>
+    /// <summary>The generated Events() mixins of 004 turn an Android object's events into streams.</summary>
     public class AndroidHeadTests
     {
         [Fact]

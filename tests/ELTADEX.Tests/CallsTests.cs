@@ -5,7 +5,7 @@ using Xunit;
 
 namespace ELTADEX.Tests
 {
-    /// <summary>Issue 10: the Calls tab.</summary>
+    /// <summary>The Calls tab.</summary>
     public class CallsTests
     {
         static readonly DateTime When = DateTime.Today.AddDays(2).AddHours(10);

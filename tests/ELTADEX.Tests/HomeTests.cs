@@ -3,7 +3,7 @@ using Xunit;
 
 namespace ELTADEX.Tests
 {
-    /// <summary>Issue 8: sign up and the Home tab.</summary>
+    /// <summary>Sign up and the Home tab.</summary>
     public class HomeTests
     {
         [Fact]

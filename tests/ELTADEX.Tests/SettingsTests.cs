@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ELTADEX.Tests
 {
-    /// <summary>Issue 11: the Settings and Info tabs.</summary>
+    /// <summary>The Settings and Info tabs.</summary>
     public class SettingsTests
     {
         static string Last(string screen) => screen.Substring(screen.LastIndexOf("==== screen", StringComparison.Ordinal));

@@ -4,7 +4,7 @@ using Xunit;
 
 namespace ELTADEX.Tests
 {
-    /// <summary>Issue 9: scheduling a conference with the wizard.</summary>
+    /// <summary>Scheduling a conference with the wizard.</summary>
     public class WizardTests
     {
         static readonly string[] Contacts = { "Ann Smith; +447700900111; ann@example.com", "Bob Jones; +447700900222" };

@@ -24,8 +24,8 @@ namespace ELTADEX.Droid
 			File file = new File(fileToLaunch);
 			var context = Xamarin.Forms.Forms.Context as Android.App.Activity;
 			Android.Net.Uri uri = null;
-			Intent share = new Intent(Intent.ActionView);
-			share.SetType("audio/mp3");
+			Intent playIntent = new Intent(Intent.ActionView);
+			playIntent.SetType("audio/mp3");
 			try
 			{
 				uri = FileProvider.GetUriForFile(context,"com.alrano.fileprovider", file);
@@ -33,9 +33,9 @@ namespace ELTADEX.Droid
 			catch (Exception)
 			{
 			}
-			share.AddFlags(ActivityFlags.GrantReadUriPermission);
-			share.SetData(uri);
-			context.StartActivity(Intent.CreateChooser(share, "Pick Player"));
+			playIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
+			playIntent.SetData(uri);
+			context.StartActivity(Intent.CreateChooser(playIntent, "Pick Player"));
 		}
 	}
 }

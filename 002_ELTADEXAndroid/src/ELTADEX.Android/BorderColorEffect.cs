@@ -17,7 +17,7 @@ namespace ELTADEX.Droid
 
             if (effect != null) 
 			{
-				Android.Graphics.Color pinkishColor = effect.BorderColor.ToAndroid ();
+				Android.Graphics.Color borderColor = effect.BorderColor.ToAndroid ();
 			}
 		}
 		protected override void OnDetached ()

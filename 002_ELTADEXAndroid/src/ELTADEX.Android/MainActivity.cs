@@ -76,8 +76,7 @@ namespace ELTADEX.Droid
             base.OnResume();
             Task.Run(async () =>
             {
-                var result = await CrossPermissions.Current.CheckPermissionStatusAsync(Plugin.Permissions.Abstractions.Permission.Contacts);
-                var permission = result;
+                var permission = await CrossPermissions.Current.CheckPermissionStatusAsync(Plugin.Permissions.Abstractions.Permission.Contacts);
                 AppStatus appStatus = (Xamarin.Forms.Application.Current as App).AppStatus;
                 appStatus.HasRequiredContactBookPermissions = permission == Plugin.Permissions.Abstractions.PermissionStatus.Granted;
                 

@@ -34,8 +34,8 @@ namespace ELTADEX.Views
         {
             InitializeComponent();
             var userDialogs = UserDialogs.Instance;
-            var observable = Observable.FromEventPattern(h => Appearing += h, h => Appearing -= h).Select(_ => Unit.Default);
-            ViewModel = new ConferenceListViewViewModel(observable);
+            var appearingStream = Observable.FromEventPattern(h => Appearing += h, h => Appearing -= h).Select(_ => Unit.Default);
+            ViewModel = new ConferenceListViewViewModel(appearingStream);
             this.OneWayBind(ViewModel, model => model.ConferencesGroupedByScheduledAndNotScheduled, page => page.ConferenceListView.ItemsSource);
 
             ViewModel.RequestConferenceMeetingInteraction.RegisterHandler(async interaction =>
@@ -111,10 +111,10 @@ namespace ELTADEX.Views
 
             deleteContextActionMenuItem.Clicked += async (o, args) =>
             {
-                var meeting1 = (Meeting)((MenuItem)o).BindingContext;
+                var meetingToDelete = (Meeting)((MenuItem)o).BindingContext;
                 var eltadexApiClient = Locator.Current.GetService<IEltadexApiClient>();
                 var userSettings = await BlobCache.UserAccount.GetObject<UserSettings>(Constants.UserSettingsKey);
-                await eltadexApiClient.DeleteRecording(meeting1.RecordingDate.Value, meeting1.AdminPin, userSettings.EmailAddress);
+                await eltadexApiClient.DeleteRecording(meetingToDelete.RecordingDate.Value, meetingToDelete.AdminPin, userSettings.EmailAddress);
                 await ViewModel.FetchAllMeetingsFromApi.Execute();
             };
 

@@ -25,7 +25,7 @@ namespace ELTADEX.Views
 {
     public class ConferenceListViewViewModel : ReactiveObject, IActivatableViewModel
     {
-        private readonly ObservableAsPropertyHelper<string> _selectedMeetingRecordingFileName;
+        private readonly ObservableAsPropertyHelper<string> _selectedMeetingRecordingFullFilePath;
         public IObservable<bool> IsInternetConnectivityAvailable { get; }
 
         private readonly App _app;
@@ -38,7 +38,7 @@ namespace ELTADEX.Views
         public Interaction<Unit, string> RequestConferenceRecordingActionInteraction { get; set; }
         public ReactiveCommand<HttpContent, string> SaveDownloadedHttpContentToDisk { get; set; }
 
-        public string SelectedMeetingRecordingFullFilePath => _selectedMeetingRecordingFileName.Value;
+        public string SelectedMeetingRecordingFullFilePath => _selectedMeetingRecordingFullFilePath.Value;
 
         [Reactive]
         public string FileForPlaybackFilePath { get; set; }
@@ -115,7 +115,7 @@ namespace ELTADEX.Views
                 apiClient.CancelConference(UserSettings.EmailAddress, SelectedMeeting.AdminPin, SelectedMeeting.iphone_conf_invites_id.Value));
             var smsInviteSent = this.WhenAnyValue(model => model.SmsInviteHasBeenSent).Where(sent => sent);
             smsInviteSent.Select(_ => Unit.Default).InvokeCommand(CancelConferenceApi);
-            smsInviteSent.Subscribe(ClearSmssInvitesSentState);
+            smsInviteSent.Subscribe(ClearSmsInvitesSentState);
             CancelConferenceApi.Where(response => response.IsSuccessStatusCode)
                 .SelectMany(_ => Observable.FromAsync(RemoveConferenceFromCalendar))
                 .ObserveOn(RxApp.MainThreadScheduler)
@@ -128,7 +128,7 @@ namespace ELTADEX.Views
             CancelConferenceApi.ThrownExceptions.Select(_ => Unit.Default).Subscribe(ClearSelectedMeeting);
 
             // a recording: download and play
-            _selectedMeetingRecordingFileName = this.WhenAnyValue(model => model.SelectedMeeting)
+            _selectedMeetingRecordingFullFilePath = this.WhenAnyValue(model => model.SelectedMeeting)
                 .Select(GetMeetingFullFilePath)
                 .ToProperty(this, model => model.SelectedMeetingRecordingFullFilePath);
 
@@ -175,16 +175,16 @@ namespace ELTADEX.Views
 
         private void PopulateMeetingsList(IEnumerable<Meeting> meetings)
         {
-            IList<Meeting> m = meetings as IList<Meeting> ?? meetings.ToList();
+            IList<Meeting> meetingList = meetings as IList<Meeting> ?? meetings.ToList();
 
             _scheduledMeetingsGrouping.Clear();
 
-            var schedulesMeetings = m
+            var scheduledMeetings = meetingList
                 .Where(meeting => meeting.ScheduledDate.HasValue && !meeting.RecordingDate.HasValue).ToList();
 
-            if (schedulesMeetings.Any())
+            if (scheduledMeetings.Any())
             {
-                _scheduledMeetingsGrouping.AddRange(schedulesMeetings);
+                _scheduledMeetingsGrouping.AddRange(scheduledMeetings);
             }
             else
             {
@@ -197,7 +197,7 @@ namespace ELTADEX.Views
 
             _unscheduledMeetingsGrouping.Clear();
 
-            var unscheduledMeetings = m.Except(schedulesMeetings).ToList();
+            var unscheduledMeetings = meetingList.Except(scheduledMeetings).ToList();
 
             if (unscheduledMeetings.Any())
             {
@@ -218,7 +218,7 @@ namespace ELTADEX.Views
             return RequestConferenceMeetingInteraction.Handle(Unit.Default);
         }
 
-        private void ProcessMeetingActionSheetResponse(string a)
+        private void ProcessMeetingActionSheetResponse(string action)
         {
             SelectedMeeting = null;
         }
@@ -249,11 +249,11 @@ namespace ELTADEX.Views
                         var events = await CrossCalendars.Current
                             .GetEventsAsync(eltadexCalendar, fromDateTime, toDateTime);
 
-                        var cal = events.FirstOrDefault();
+                        var calendarEvent = events.FirstOrDefault();
 
-                        if (cal != null)
+                        if (calendarEvent != null)
                         {
-                            await CrossCalendars.Current.DeleteEventAsync(calendars.GetEltadexCalendar(), cal);
+                            await CrossCalendars.Current.DeleteEventAsync(calendars.GetEltadexCalendar(), calendarEvent);
                         }
                     }
                     catch (Exception)
@@ -264,12 +264,12 @@ namespace ELTADEX.Views
             );
         }
 
-        private void ClearSelectedMeeting(Unit a)
+        private void ClearSelectedMeeting(Unit unit)
         {
             SelectedMeeting = null;
         }
 
-        private void ClearSmssInvitesSentState(bool a)
+        private void ClearSmsInvitesSentState(bool sent)
         {
             SmsInviteHasBeenSent = false;
         }
@@ -307,17 +307,17 @@ namespace ELTADEX.Views
             return file.Path;
         }
 
-        private void SetFileForPlaybackFilePath(string x)
+        private void SetFileForPlaybackFilePath(string filePath)
         {
-            FileForPlaybackFilePath = x;
+            FileForPlaybackFilePath = filePath;
         }
 
-        private void ClearSelectedMeeting(HttpContent a)
+        private void ClearSelectedMeeting(HttpContent content)
         {
             SelectedMeeting = null;
         }
 
-        private void ClearSelectedMeeting(string a)
+        private void ClearSelectedMeeting(string filePath)
         {
             SelectedMeeting = null;
         }
@@ -328,14 +328,12 @@ namespace ELTADEX.Views
 
             TaskCompletionSource<bool> tcs = new TaskCompletionSource<bool>();
 
-            var destinationsFromAttendeesName = Utils.GetDestinationPhoneNumbersFromAttendees(SelectedMeeting.Attendees);
+            var destinations = Utils.GetDestinationPhoneNumbersFromAttendees(SelectedMeeting.Attendees);
 
-            if (destinationsFromAttendeesName == null || !destinationsFromAttendeesName.Any())
+            if (destinations == null || !destinations.Any())
             {
                 return Task.FromResult(true);
             }
-
-            var destinations = destinationsFromAttendeesName;
 
             service.SendSms(tcs, destinations,
                 GetCancelConferenceSmsMessage(UserSettings.FullName, SelectedMeeting.ScheduledDate.Value));
@@ -349,7 +347,7 @@ namespace ELTADEX.Views
             SmsInviteHasBeenSent = success;
         }
 
-        private void UnSelectMeeting(bool a)
+        private void UnSelectMeeting(bool sent)
         {
             SelectedMeeting = null;
         }
@@ -370,7 +368,7 @@ namespace ELTADEX.Views
             {
                 BlobCache.UserAccount.InvalidateAllObjects<Meeting>().Subscribe();
 
-                var dctionary = new Dictionary<string, Meeting>();
+                var dictionary = new Dictionary<string, Meeting>();
 
                 var meetingsToBind = new List<Meeting>();
 
@@ -401,15 +399,15 @@ namespace ELTADEX.Views
                         ? dto.RecordDate.ToString()
                         : dto.ScheduledDate.ToString();
 
-                    if (!dctionary.ContainsKey(key))
+                    if (!dictionary.ContainsKey(key))
                     {
                         meetingsToBind.Add(meeting);
-                        dctionary.Add(key, meeting);
+                        dictionary.Add(key, meeting);
                     }
                 }
 
                 BlobCache.UserAccount
-                    .InsertAllObjects(dctionary)
+                    .InsertAllObjects(dictionary)
                     .Subscribe();
 
                 _app.AppStatus.NewConferenceListDataAvailable = false;

@@ -58,13 +58,13 @@ namespace ELTADEX.Views
 
 
             //pop the view when reschedule has successfully been done
-            var rescheduleCalendarEntryCommmand = ViewModel.RescheduleCalendarEntry;
-            rescheduleCalendarEntryCommmand.Subscribe(_ =>
+            var rescheduleCalendarEntryCommand = ViewModel.RescheduleCalendarEntry;
+            rescheduleCalendarEntryCommand.Subscribe(_ =>
             {
                 App.AppStatus.NewConferenceListDataAvailable = true;
             });
 
-            rescheduleCalendarEntryCommmand.ObserveOn(RxApp.MainThreadScheduler).Subscribe(async _ =>
+            rescheduleCalendarEntryCommand.ObserveOn(RxApp.MainThreadScheduler).Subscribe(async _ =>
             {
                 await DisplayAlert("Conference Rescheduled", "Your Conference has been rescheduled", "OK");
                 await Navigation.PopAsync();

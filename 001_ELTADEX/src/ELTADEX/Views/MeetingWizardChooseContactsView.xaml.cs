@@ -51,7 +51,7 @@ namespace ELTADEX.Views
             async interaction =>
              {
                  var selection = interaction.Input;
-                 var items = selection.EmailAddresses.Concat(selection.PhoneNumbers).Select(c => c).ToArray();
+                 var items = selection.EmailAddresses.Concat(selection.PhoneNumbers).ToArray();
                  var result = await DisplayActionSheet($"How would you like to contact {selection.DisplayName}?", "Cancel", null, items);
                  interaction.SetOutput(result);
              }

@@ -40,7 +40,7 @@ namespace ELTADEX.Views
                 .ObserveOn(ReactiveUI.RxApp.MainThreadScheduler)
                 .Subscribe
                 (
-                    async nb =>
+                    async _ =>
                     {
                         var settings = await BlobCache.UserAccount.GetObject<UserSettings>(Constants.UserSettingsKey);
 
@@ -78,7 +78,7 @@ namespace ELTADEX.Views
                 .ObserveOn(ReactiveUI.RxApp.MainThreadScheduler)
                 .Subscribe
                 (
-                    async a =>
+                    async _ =>
                     {
                         var selectPinView = await Task.Run(() =>
                         {
@@ -86,11 +86,7 @@ namespace ELTADEX.Views
 
                             try
                             {
-                                var blob = BlobCache.UserAccount.GetAllObjects<FavouritePin>();
-
-                                var wait = blob.Wait();
-
-                                favPins = wait.Select(fp => fp.UserPin).ToList();
+                                favPins = BlobCache.UserAccount.GetAllObjects<FavouritePin>().Wait().Select(fp => fp.UserPin).ToList();
                             }
                             catch (Exception)
                             {

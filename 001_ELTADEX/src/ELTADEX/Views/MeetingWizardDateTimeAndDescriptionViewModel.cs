@@ -11,9 +11,7 @@ namespace ELTADEX.Views
 			if (MeetingDate == DateTime.MinValue)
 			{
 				MeetingDate = DateTime.Today;
-				var t = DateTime.Now;
-				t = t.AddHours(2);
-				MeetingTime = t.TimeOfDay;
+				MeetingTime = DateTime.Now.AddHours(2).TimeOfDay;
 			}
 
 			SaveConferenceDateTimeAndDescription = ReactiveCommand.CreateFromObservable(() =>

@@ -20,9 +20,9 @@ namespace ELTADEX.Views
 		public MeetingWizardInviteConfirmationFinishedView(MeetingInvitation meetingInvitation)
 		{
 			InitializeComponent();
-			var cd = meetingInvitation.MeetingDate.Add(meetingInvitation.MeetingTime);
-			var day = string.Concat(cd.Day.Ordinalize()," of ",cd.ToString("MMMM"));
-			var time = cd.ToString("HH:mm");
+			var conferenceDate = meetingInvitation.MeetingDate.Add(meetingInvitation.MeetingTime);
+			var day = string.Concat(conferenceDate.Day.Ordinalize()," of ",conferenceDate.ToString("MMMM"));
+			var time = conferenceDate.ToString("HH:mm");
 			var description = Utils.IsNotNullOrEmpty(meetingInvitation.MeetingDescription) ? "called '" + meetingInvitation.MeetingDescription + "' " : string.Empty;
 			var msgToConfirm = $"You have successfully arranged a Conference {description}scheduled for the {day} at {time}. All the below participants have received your Conference invitation";
 

@@ -117,14 +117,12 @@ namespace ELTADEX.Views
 
             BlobCache.UserAccount.GetObject<UserSettings>(Constants.UserSettingsKey).Subscribe(us => userSettings = us);
 
-            this.Status.HasLinkStatusChangedObservable.Where<Boolean>(change => change).Subscribe(a => {
+            this.Status.HasLinkStatusChangedObservable.Where(change => change).Subscribe(_ => {
                 BlobCache.UserAccount.GetObject<UserSettings>(Constants.UserSettingsKey).Subscribe(us => userSettings = us);
             });
             GetPrescreeningPhoneNumber = ReactiveCommand.CreateFromTask(async () =>
             {
-                var res = CrossConnectivity.Current.IsConnected;
-
-                if (!res)
+                if (!CrossConnectivity.Current.IsConnected)
                 {
                     return null;
                 }
@@ -137,9 +135,7 @@ namespace ELTADEX.Views
                     return response.PrescreeningMobileNumber;
                 }
 
-                var result = await PrescreeningPhoneNumber.Handle(Unit.Default);
-
-                return result;
+                return await PrescreeningPhoneNumber.Handle(Unit.Default);
             });
 
             _conferenceUseText = this
@@ -227,8 +223,8 @@ namespace ELTADEX.Views
                     AdminPin = confDto.AdminPin;
                     Record = confDto.Record;
                     ConferenceUseDate = null;
-                    BlobCache.UserAccount.InsertObject(confDto.UserPin, new ConferencePin(confDto)).Subscribe(a => {
-                        ((App)Application.Current).AppStatus.RefreshPins.Execute(a).Subscribe();
+                    BlobCache.UserAccount.InsertObject(confDto.UserPin, new ConferencePin(confDto)).Subscribe(unit => {
+                        ((App)Application.Current).AppStatus.RefreshPins.Execute(unit).Subscribe();
                     });
 
                     BlobCache.UserAccount.InsertObject(Constants.ActiveConferenceKey, new ActivePin()

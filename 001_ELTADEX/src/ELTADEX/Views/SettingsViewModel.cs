@@ -80,7 +80,7 @@ namespace ELTADEX.Views {
             RequestLogout = ReactiveCommand.CreateFromObservable(
                 () => ConfirmLogoutInteraction.Handle(Unit.Default));
 
-            RequestLogout.Where(logout => (bool)logout).Subscribe(_ =>  {
+            RequestLogout.Where(logout => logout).Subscribe(_ =>  {
                 BlobCache.UserAccount.InvalidateAll().Subscribe();
 
                 (Application.Current as App).AppStatus.RefreshPins.Execute().Subscribe();
@@ -119,9 +119,7 @@ namespace ELTADEX.Views {
                     FullName = UserSettings.FullName,
                     Email = UserSettings.EmailAddress,
                 };
-                var results = await apiClient.RequestValidationPinCode(userRequestModel);
-                
-                return results;
+                return await apiClient.RequestValidationPinCode(userRequestModel);
             }, linkAccountCanExecute);
 
             LinkAccountRequest.Where(status => status.IsSuccessStatusCode)
@@ -137,11 +135,11 @@ namespace ELTADEX.Views {
 
             RequestAllConferencePinsFromApi.Subscribe(async dtos => {
                 await Task.Run(() => {
-                    IList<ConferencePinDto> p = dtos as IList<ConferencePinDto> ?? dtos.ToList();
+                    IList<ConferencePinDto> pinDtos = dtos as IList<ConferencePinDto> ?? dtos.ToList();
 
-                    Dictionary <string, ConferencePin> objs = new Dictionary<string, ConferencePin>();
+                    Dictionary <string, ConferencePin> pins = new Dictionary<string, ConferencePin>();
 
-                    foreach(var dto in p) {
+                    foreach(var dto in pinDtos) {
                         var pin = new ConferencePin() {
                             AdminPin = dto.adminPIN,
                             UserPin = dto.userPIN,
@@ -149,12 +147,10 @@ namespace ELTADEX.Views {
                             Recording = dto.Record
                         };
 
-                        objs.Add(pin.UserPin, pin);
+                        pins.Add(pin.UserPin, pin);
                     }
 
-                    var x = BlobCache.UserAccount.InsertAllObjects(objs);
-                
-                    x.Subscribe(_ => { app.AppStatus.RefreshPins.Execute().Subscribe(); });
+                    BlobCache.UserAccount.InsertAllObjects(pins).Subscribe(_ => { app.AppStatus.RefreshPins.Execute().Subscribe(); });
 
                     app.AppStatus.NewConferenceListDataAvailable = true;
                 });
