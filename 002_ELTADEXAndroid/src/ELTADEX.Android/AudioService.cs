@@ -25,7 +25,6 @@ namespace ELTADEX.Droid
 			var context = Xamarin.Forms.Forms.Context as Android.App.Activity;
 			Android.Net.Uri uri = null;
 			Intent playIntent = new Intent(Intent.ActionView);
-			playIntent.SetType("audio/mp3");
 			try
 			{
 				uri = FileProvider.GetUriForFile(context,"com.alrano.fileprovider", file);
@@ -34,7 +33,7 @@ namespace ELTADEX.Droid
 			{
 			}
 			playIntent.AddFlags(ActivityFlags.GrantReadUriPermission);
-			playIntent.SetData(uri);
+			playIntent.SetDataAndType(uri, "audio/mp3");
 			context.StartActivity(Intent.CreateChooser(playIntent, "Pick Player"));
 		}
 	}

@@ -38,8 +38,10 @@ namespace Android.Content
         }
 
         internal Intent Target => extras.TryGetValue("android.intent.extra.INTENT", out var t) ? (Intent)t : null;
-        public Intent SetType(string type) { Type = type; return this; }
-        public Intent SetData(Android.Net.Uri data) { Data = data; return this; }
+        // as on Android, setting the type clears the data and setting the data clears the type
+        public Intent SetType(string type) { Type = type; Data = null; return this; }
+        public Intent SetData(Android.Net.Uri data) { Data = data; Type = null; return this; }
+        public Intent SetDataAndType(Android.Net.Uri data, string type) { Data = data; Type = type; return this; }
         public Intent AddFlags(ActivityFlags flags) { Flags |= flags; return this; }
         public Intent PutExtra(string name, string value) { extras[name] = value; return this; }
         public string GetStringExtra(string name) => extras.TryGetValue(name, out var v) ? v as string : null;
