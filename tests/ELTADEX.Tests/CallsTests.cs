@@ -37,6 +37,12 @@ namespace ELTADEX.Tests
             Assert.Contains($"-- Scheduled Conferences --\n  1. {pin} (Standup)  {When:dd MMMM yyyy} 10:00", Last(screen));
             Assert.Contains($"-- Recordings --\n  2. {pin}  05 November 2026 09:30", Last(screen));
 
+            // another conference of the room at the same minute is listed too
+            phone.Post("/Conferences/CreateMeeting", new { description = "Retro", date = When, adminPin = phone.Rooms[0].Admin, attendees = new object[0] });
+            screen = phone.Run(phone.Home, "tab Calls", "wait (Retro)");
+            Assert.Contains($"{pin} (Retro)  {When:dd MMMM yyyy} 10:00", Last(screen));
+            Assert.Contains($"{pin} (Standup)  {When:dd MMMM yyyy} 10:00", Last(screen));
+
             phone.StopServer();
             screen = phone.Run("wait Record Conferences", "tab Calls", Phone.Pause(1));
             Assert.DoesNotContain("FATAL", screen);
@@ -69,13 +75,15 @@ namespace ELTADEX.Tests
         [Fact]
         public void RescheduleTextsMovesTheMeetingAndTheCalendarEntry()
         {
-            using var phone = new Phone();
+            using var phone = new Phone { TimeZone = Phone.LateEvening };
             var moved = When.AddDays(5);
             var screen = phone.Run(phone.SignUp(), Schedule, "select ConferenceListView Standup", "wait Scheduled Conference",
                 "answer Reschedule Conference", "wait Reschedule your conference", $"date MeetingDatePicker {moved:yyyy-MM-dd}",
                 "time MeetingTimePicker 14:15", "tap Send Updated Invites", "wait has been rescheduled", "back", "wait Conference Rescheduled",
                 "answer OK", $"wait {moved:dd MMMM yyyy} 14:15");
+            Assert.Contains($"MeetingDatePicker = {phone.Now.AddHours(2):yyyy-MM-dd}", Last(screen.Substring(0, screen.IndexOf("> date MeetingDatePicker " + moved.ToString("yyyy-MM-dd")))));
             Assert.Contains($"has been rescheduled for 14:15 on the {moved.Day}", screen);
+            Assert.Contains($"To access this conference dial +447700900335 and use PIN code {phone.Rooms[0].User}.", screen);
             Assert.Contains($"MEETING 1 moved to {moved:yyyy-MM-dd} 14:15", phone.Log);
             Assert.Contains($"[Calendar] CON-FLAB: updated event \"Standup\" {moved:yyyy-MM-dd} 14:15", screen);
             Assert.Contains($"1. {phone.Rooms[0].User} (Standup)  {moved:dd MMMM yyyy} 14:15", Last(screen));

@@ -10,8 +10,9 @@ namespace ELTADEX.Tests
         public void SignUpShowsTheServersPinAndASecondStartGoesToTheTabs()
         {
             using var phone = new Phone();
-            var screen = phone.Run(phone.SignUp());
+            var screen = phone.Run(phone.SignUp(), "network off", "wait No Internet", "answer OK", Phone.Pause(0.5));
             Assert.Contains("NEW CONFERENCE 1 for Jane Doe <jane@example.com>", phone.Log);
+            Assert.DoesNotContain("No Internet", screen.Substring(screen.LastIndexOf("==== screen")));
             Assert.Matches($"== Home ==\\n.*\\n{phone.Rooms[0].User}", screen);
 
             var second = phone.Run(phone.Home);

@@ -29,6 +29,24 @@ namespace ELTADEX.Tests
         public string RecordingsDir { get; } = Directory.CreateTempSubdirectory("eltadex-recordings").FullName;
         public string Contacts => Path.Combine(DataDir, "contacts.txt");
 
+        /// <summary>The phone clock's time zone (TZ); null keeps this machine's.</summary>
+        public string TimeZone { get; set; }
+
+        /// <summary>Now on the phone's clock.</summary>
+        public DateTime Now => TimeZone == null ? DateTime.Now
+            : TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById(TimeZone));
+
+        /// <summary>A time zone where it is now between 22:00 and 23:00, so that two hours on is tomorrow.</summary>
+        public static string LateEvening
+        {
+            get
+            {
+                int offset = 22 - DateTime.UtcNow.Hour;
+                if (offset > 14) offset -= 24;
+                return "Etc/GMT" + (offset > 0 ? "-" : "+") + Math.Abs(offset);
+            }
+        }
+
         public Phone(params string[] contacts)
         {
             File.WriteAllLines(Contacts, contacts);
@@ -59,7 +77,7 @@ namespace ELTADEX.Tests
         {
             var output = new StringBuilder();
             _logMark = Log.Length;
-            var device = Start("Device", $"--data {DataDir} --contacts {Contacts}", Url, line => { lock (output) output.AppendLine(line); });
+            var device = Start("Device", $"--data {DataDir} --contacts {Contacts}", Url, line => { lock (output) output.AppendLine(line); }, TimeZone);
             int screens = 0;
             foreach (var command in commands.SelectMany(c => c as object[] ?? new[] { c }))
             {
@@ -122,7 +140,7 @@ namespace ELTADEX.Tests
             return JsonDocument.Parse(text.Length == 0 ? "null" : text).RootElement;
         }
 
-        static Process Start(string project, string arguments, string apiUrl, Action<string> onLine)
+        static Process Start(string project, string arguments, string apiUrl, Action<string> onLine, string timeZone = null)
         {
             var dll = Path.Combine(Root, "stubs", project, "bin", Configuration, "net10.0", project + ".dll");
             var info = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}")
@@ -130,6 +148,7 @@ namespace ELTADEX.Tests
                 RedirectStandardInput = true, RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false,
             };
             if (apiUrl != null) info.Environment["ELTADEX_API_URL"] = apiUrl;
+            if (timeZone != null) info.Environment["TZ"] = timeZone;
             var process = new Process { StartInfo = info };
             process.OutputDataReceived += (_, e) => { if (e.Data != null) onLine(e.Data); };
             process.ErrorDataReceived += (_, e) => { if (e.Data != null) onLine(e.Data); };

@@ -44,9 +44,14 @@ namespace ELTADEX.Tests
             Assert.Contains("== Settings ==", Last(screen));
             Assert.Contains("userSettings", File.ReadAllText(Path.Combine(phone.DataDir, "useraccount.json")));
 
-            screen = phone.Run(phone.Home, "tab Settings", "tap Log out", "wait Are you sure?", "answer OK", "wait Welcome to CON-FLAB");
-            Assert.Contains("== Welcome ==", Last(screen));
-            Assert.DoesNotContain("userSettings", File.ReadAllText(Path.Combine(phone.DataDir, "useraccount.json")));
+            string loggedOut = null;
+            screen = phone.Run(phone.Home, "tab Settings", "tap Log out", "wait Are you sure?", "answer OK", "wait Welcome to CON-FLAB",
+                new Func<string>(() => { loggedOut = File.ReadAllText(Path.Combine(phone.DataDir, "useraccount.json")); return "screen"; }),
+                phone.SignUp("Bob Roe", "bob@example.com"), "tab Settings", "wait Log out", Phone.Pause(0.5));
+            Assert.Contains("== Welcome ==", screen);
+            Assert.DoesNotContain("userSettings", loggedOut);
+            // signing up again, Settings is the new user's
+            Assert.Contains("send a PIN code to your email address (bob@example.com)", Last(screen));
         }
 
         [Fact]

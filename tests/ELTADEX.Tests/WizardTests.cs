@@ -14,10 +14,10 @@ namespace ELTADEX.Tests
         [Fact]
         public void DateAndTimePageAsksForTheCalendarOnceThenInvitesPeople()
         {
-            using var phone = new Phone(Contacts);
+            using var phone = new Phone(Contacts) { TimeZone = Phone.LateEvening };
             var screen = phone.Run(phone.SignUp(), "tap Schedule Conference", "wait Choose Date");
-            Assert.Contains($"MeetingDatePicker = {DateTime.Today:yyyy-MM-dd}", screen);
-            Assert.Matches($"MeetingTimePicker = {DateTime.Now.AddHours(2):HH}:", screen);
+            Assert.Contains($"MeetingDatePicker = {phone.Now.AddHours(2):yyyy-MM-dd}", screen);
+            Assert.Matches($"MeetingTimePicker = {phone.Now.AddHours(2):HH}:", screen);
             Assert.DoesNotContain("Switch Conference Room", Last(screen));
 
             screen = phone.Run(phone.Home, "tap Generate NEW Room?", "wait [>]", "tap Schedule Conference", "wait Choose Date",

@@ -395,9 +395,9 @@ namespace ELTADEX.Views
                         ? dto.RecordDate.Value.ToString("dd MMMM yyyy HH:mm")
                         : dto.ScheduledDate.Value.ToString("dd MMMM yyyy HH:mm");
 
-                    var key = dto.RecordDate.HasValue
+                    var key = (dto.RecordDate.HasValue
                         ? dto.RecordDate.ToString()
-                        : dto.ScheduledDate.ToString();
+                        : dto.ScheduledDate.ToString()) + " " + dto.AdminPin + " " + dto.iphone_conf_invites_id;
 
                     if (!dictionary.ContainsKey(key))
                     {

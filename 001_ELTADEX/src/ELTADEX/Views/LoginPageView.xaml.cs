@@ -4,6 +4,7 @@ using Plugin.Connectivity;
 using ReactiveUI;
 using ReactiveUI.XamForms;
 using System;
+using System.Reactive.Disposables;
 using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -20,7 +21,8 @@ namespace ELTADEX.Views
         {
             InitializeComponent();
 
-            AppStatus.NoConnectionStream
+            this.WhenActivated(disposables =>
+                AppStatus.NoConnectionStream
                 .ObserveOn(RxApp.MainThreadScheduler)
                 .Subscribe(
                     async _ =>
@@ -28,12 +30,12 @@ namespace ELTADEX.Views
                             "No Internet",
                             "You currently have no internet connection. You will be unable to generate new conference rooms," +
                                 " or download recordings",
-                            "OK"));
+                            "OK"))
+                .DisposeWith(disposables));
             // Preload the MainTabbedView asynchronously 
             // so it's ready to show once
             // the PIN has been generated
-            MainTabbedView mainTabbedView = null;
-            Task.Run(() => mainTabbedView = new MainTabbedView());
+            Task<MainTabbedView> mainTabbedView = Task.Run(() => new MainTabbedView());
             
             ViewModel = new LoginPageViewModel();
 
@@ -58,8 +60,8 @@ namespace ELTADEX.Views
             this.WhenAnyValue(view => view.ViewModel.PinGeneratedSuccess)
                 .Where(success => success)
                 .ObserveOn(RxApp.MainThreadScheduler)
-                .Subscribe(_ =>
-                    Application.Current.MainPage = mainTabbedView);
+                .Subscribe(async _ =>
+                    Application.Current.MainPage = await mainTabbedView);
 
             this.BindCommand(ViewModel,
                 model => model.CreateConference,

@@ -37,6 +37,7 @@ namespace ELTADEX.Views
             //set the safe date and time boundaries
             MeetingDatePicker.MinimumDate = DateTime.Now;
             MeetingTimePicker.Time = DateTime.Now.AddHours(2).TimeOfDay;
+            MeetingDatePicker.Date = DateTime.Now.AddHours(2).Date;
 
             //bind to the initial default values of the pickers
             ViewModel.SelectedDate = MeetingDatePicker.Date; 

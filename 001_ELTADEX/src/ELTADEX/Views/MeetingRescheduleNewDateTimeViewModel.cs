@@ -91,7 +91,7 @@ namespace ELTADEX.Views
             string newDay = newScheduledTime.Day.Ordinalize() + " of " + newScheduledTime.ToString("MMM");
             string newTime = newScheduledTime.ToString("HH:mm");
             return $"The conference call arranged by {name} at {oldTime} on the {oldDay} has been rescheduled for {newTime} on the {newDay}." +
-                $" To access this conference dial 01632 960 000 and use PIN code {pin}.";
+                $" To access this conference dial {phoneNumber} and use PIN code {pin}.";
         }
 
         [Reactive]

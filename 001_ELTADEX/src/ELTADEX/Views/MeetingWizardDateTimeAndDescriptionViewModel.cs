@@ -10,7 +10,7 @@ namespace ELTADEX.Views
 		{
 			if (MeetingDate == DateTime.MinValue)
 			{
-				MeetingDate = DateTime.Today;
+				MeetingDate = DateTime.Now.AddHours(2).Date;
 				MeetingTime = DateTime.Now.AddHours(2).TimeOfDay;
 			}
 

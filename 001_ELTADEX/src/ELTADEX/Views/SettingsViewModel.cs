@@ -42,7 +42,7 @@ namespace ELTADEX.Views {
                 });
 
 
-            app.AppStatus.HasLinkStatusChangedObservable
+            var linkStatusChangedSubscription = app.AppStatus.HasLinkStatusChangedObservable
                 .Where(statusChanged => statusChanged == true)
                 .Subscribe(async _ => {
                 if (UserSettings == null) {
@@ -81,6 +81,7 @@ namespace ELTADEX.Views {
                 () => ConfirmLogoutInteraction.Handle(Unit.Default));
 
             RequestLogout.Where(logout => logout).Subscribe(_ =>  {
+                linkStatusChangedSubscription.Dispose();
                 BlobCache.UserAccount.InvalidateAll().Subscribe();
 
                 (Application.Current as App).AppStatus.RefreshPins.Execute().Subscribe();
@@ -113,6 +114,10 @@ namespace ELTADEX.Views {
             var linkAccountCanExecute = this.WhenAnyValue(
                 model => model.ValidatedPinCode,
                 (pinCode) => string.IsNullOrEmpty(pinCode));
+
+            _hasAuthenticatedPinCode = this.WhenAnyValue(model => model.ValidatedPinCode)
+                .Select(pinCode => !string.IsNullOrEmpty(pinCode))
+                .ToProperty(this, model => model.HasAuthenticatedPinCode);
 
             LinkAccountRequest = ReactiveCommand.CreateFromTask(async () => {
                 var userRequestModel = new EmailValidationPinCodeRequestModel {
