@@ -48,7 +48,7 @@ namespace ELTADEX.Tests
             screen = phone.Run(phone.Home, "tab Settings", "tap Log out", "wait Are you sure?", "answer OK", "wait Welcome to CON-FLAB",
                 new Func<string>(() => { loggedOut = File.ReadAllText(Path.Combine(phone.DataDir, "useraccount.json")); return "screen"; }),
                 phone.SignUp("Bob Roe", "bob@example.com"), "tab Settings", "wait Log out", Phone.Pause(0.5));
-            Assert.Contains("== Welcome ==", screen);
+            Assert.Contains("== Welcome ==", Last(screen.Substring(0, screen.IndexOf("> type NameEntry Bob Roe"))));
             Assert.DoesNotContain("userSettings", loggedOut);
             // signing up again, Settings is the new user's
             Assert.Contains("send a PIN code to your email address (bob@example.com)", Last(screen));
